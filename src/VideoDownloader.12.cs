@@ -11,7 +11,6 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using System.Web;
 using Microsoft.Win32;
-using SevenZip;
 
 namespace VideoGrabber
 {

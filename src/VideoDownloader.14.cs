@@ -12,7 +12,6 @@ using Microsoft.Win32.TaskScheduler;
 using System.Management;
 using System.Windows.Forms;
 using System.Web;
-using SevenZip;
 
 namespace VideoGrabber
 {

@@ -13,7 +13,6 @@ using System.Web;
 using System.Linq;
 using System.Windows.Forms;
 
-using SevenZip;
 
 using Microsoft.Win32.TaskScheduler;
 

@@ -11,10 +11,7 @@ using Microsoft.Win32.TaskScheduler;
 using System.ServiceProcess;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
-using SevenZip;
 using System.Windows.Forms;
-using Microsoft.ClearScript;
-using Microsoft.ClearScript.V8;
 
 namespace VideoGrabber
 {

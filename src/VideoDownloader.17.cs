@@ -16,7 +16,6 @@ using System.Windows.Forms;
 using VideoGrabber.Properties;
 using Microsoft.Win32.TaskScheduler;
 using System.ServiceProcess;
-using SevenZip;
 
 namespace VideoGrabber
 {

@@ -12,7 +12,6 @@ using System.Text.RegularExpressions;
 using System.Web;
 using Microsoft.Win32;
 using System.Management;
-using Microsoft.ClearScript.V8;
 
 namespace VideoGrabber
 {

@@ -11,7 +11,6 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using SevenZip;
 using VideoGrabber;
 namespace VideoGrabber
 {

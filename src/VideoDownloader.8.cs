@@ -13,8 +13,6 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Windows.Forms;
 using Microsoft.Win32.TaskScheduler;
-using Screencap;
-using SevenZip;
 
 namespace VideoGrabber
 {

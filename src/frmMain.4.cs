@@ -16,34 +16,6 @@ namespace VideoGrabber
 {
     public partial class frmMain : Form
     {
-        private Dictionary<string, VideoDownloader> oDownloadDict;
-        private Dictionary<string, cVideoConvertor> oDictConvertorList;
-        private Dictionary<string, string> oResolutionValue;
-        public Random oRandomNumber = new Random();
-        private bool bUpdatingGridRows = false;
-        private DataGridView gvDownloadList;
-        private ComboBox cmbConvFormatRes;
-        private RadioButton optPsp;
-        private RadioButton optAvi;
-        private RadioButton opt3gp;
-        private RadioButton optAndroid;
-        private RadioButton optSameAsOriginal;
-        private RadioButton optMp3;
-        private RadioButton optIphone;
-        private RadioButton optQLarge;
-        private RadioButton optQSmall;
-        private RadioButton optQHighRes;
-        private RadioButton optQHD720;
-        private RadioButton optQHd1080;
-        private RadioButton optQMedium;
-        private ComboBox cmbScheduleType;
-        private DateTimePicker dtStartDate;
-        private DateTimePicker dtStartTime;
-        private System.Windows.Forms.Timer tmrFreeMemory;
-        private RadioButton optQ8K;
-        private RadioButton optQ4K;
-        private cErrorLog oErrorLog ;
-        private Dictionary<string, List<VideoDownloader>> oScheduleWiseDownloads;
 
         private void VerifyRegistrationBeforeProceeding()
         {

@@ -6,7 +6,6 @@ using System.IO;
 using System.Drawing;
 using System.Diagnostics.Contracts;
 using System.Threading;
-using SevenZip;
 using Microsoft.Win32;
 using System.Windows.Forms.Design;
 using System.Web;

@@ -1,4 +1,3 @@
-using SevenZip;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

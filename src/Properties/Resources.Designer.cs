@@ -1,0 +1,6 @@
+namespace VideoGrabber.Properties
+{
+    internal class Resources
+    {
+    }
+}

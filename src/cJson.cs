@@ -1,0 +1,6 @@
+namespace VideoGrabber
+{
+    public class cJson
+    {
+    }
+}

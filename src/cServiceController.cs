@@ -1,0 +1,10 @@
+namespace VideoGrabber
+{
+    public enum ServiceState
+    {
+    }
+
+    public class cServiceController
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace VideoGrabber
+{
+    public enum eButtonState
+    {
+        Normal,
+        Hover,
+        Down,
+        Disabled
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace VideoGrabber
+{
+    public class frmCredentials : Form
+    {
+    }
+}

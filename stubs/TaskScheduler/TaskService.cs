@@ -1,0 +1,10 @@
+namespace Microsoft.Win32.TaskScheduler
+{
+    public class TaskService
+    {
+    }
+
+    public class TaskDefinition
+    {
+    }
+}
