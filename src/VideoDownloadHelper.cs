@@ -479,8 +479,8 @@ namespace VideoGrabber
 
         /// <summary>
         /// Runs the tool in simulate mode with the stored credentials and blocks until it exits. It
-        /// returns true only if an output line showed a cookie check. m_TitleFetchonly is left true
-        /// afterwards.
+        /// returns true only if an output line showed a cookie check. m_TitleFetchonly is cleared
+        /// afterwards, so a download run by this helper later is read as a download.
         /// </summary>
         public bool TryLogin(String sVideoId, String sdlpath)
         {
@@ -499,6 +499,7 @@ namespace VideoGrabber
                 // changes how the template is split.
                 sparams = String.Format(" --no-part --no-mtime --restrict-filenames --simulate -u {2} -p {3} -o \"{1}%(title)s{4}.%(ext)s\" {0}", QuoteArgument(sVideoId), m_DownloadLocation, QuoteArgument(m_UserId), QuoteArgument(m_UserPass), sVideoAppendText);
                 LaunchHelper(sdlpath, sparams);
+                m_TitleFetchonly = false;
 
             }
             catch (Exception oEx)
@@ -759,13 +760,13 @@ namespace VideoGrabber
 
                         if (!m_VideoPaused && !m_VideoStopped)
                         {
-                            // The inner check of m_UseAuthentication is the opposite of this
-                            // condition, so in this branch only the failed or suppressed path
-                            // below can run.
+                            // The listener may hand over a login while handling
+                            // AuthenticationRequired; the run is then tried again with it.
                             if (m_IsYTVideo && !m_UseAuthentication && (!m_AlreadyDownloaded) && (!m_DownloadStarted) && (!m_DownloadComplete))
                             {
                                 if (AuthenticationRequired != null)
                                 {
+                                    AuthenticationRequired(this);
                                     if (m_UseAuthentication)
                                     {
 

@@ -638,11 +638,12 @@ namespace VideoGrabber
             }
             else
             {
+                CreateVideoDownloadHelper(false);
                 m_HelperDownloading = true;
                 string downloadLocation = m_Location;
-                // The helper expects a location ending in a backslash.
-                if (!downloadLocation.EndsWith("\\"))
-                    downloadLocation += "\\";
+                // The helper expects a location ending in the path separator.
+                if (!downloadLocation.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                    downloadLocation += Path.DirectorySeparatorChar;
                 oVideoDownloadHelper.DownloadLocation = downloadLocation;
                 oVideoDownloadHelper.DownloadVideo(m_Videourl, Program.sHelperPath);
             }

@@ -22,7 +22,7 @@ namespace VideoGrabber
             if (!this.ShouldContinue())
                 return;
             string empty1 = string.Empty;
-            this.strSource = VideoDownloader.GetStringFromUrl(this.m_Videourl, "Mozilla/5.0");
+            this.strSource = this.GetStringFromUrl(this.m_Videourl, "Mozilla/5.0");
             try
             {
                 // Stops here if the state is already ErrorOccured once the page has been fetched.
@@ -48,7 +48,7 @@ namespace VideoGrabber
                                 {
                                     string input2 = match2.Groups[1].Value;
                                     string sUrl = this.MakeValidUrl(input2);
-                                    string stringFromUrl = VideoDownloader.GetStringFromUrl(sUrl, "Mozilla/5.0");
+                                    string stringFromUrl = this.GetStringFromUrl(sUrl, "Mozilla/5.0");
                                     // The player page carries its settings inside
                                     // playerInstance.setup({...}); the captured group is the
                                     // object body, without the braces.
@@ -247,7 +247,7 @@ namespace VideoGrabber
             string path2 = string.Empty;
             try
             {
-                string stringFromUrl = VideoDownloader.GetStringFromUrl(this.m_Videourl, string.Empty);
+                string stringFromUrl = this.GetStringFromUrl(this.m_Videourl, string.Empty);
                 if (!string.IsNullOrEmpty(stringFromUrl))
                 {
                     // The quoted value is taken as a YouTube video id and appended to a watch URL.
@@ -432,7 +432,7 @@ namespace VideoGrabber
                 this.oDashmpdTable.Rows.Clear();
                 this.oDashmpdAudioTable.Rows.Clear();
                 this.oDashmpdSegments.Clear();
-                string str1 = VideoDownloader.GetStringFromUrl(sManifestUrl, "Mozilla/5.0 (Windows NT 6.1; rv:59.0) Gecko/20100101 Firefox/59.0");
+                string str1 = this.GetStringFromUrl(sManifestUrl, "Mozilla/5.0 (Windows NT 6.1; rv:59.0) Gecko/20100101 Firefox/59.0");
                 XmlDocument xmlDocument = new XmlDocument();
                 // With no resolver, the parser does not fetch DTDs or external entities that the
                 // manifest refers to.
@@ -647,7 +647,7 @@ namespace VideoGrabber
                 this.oDashmpdTable.Rows.Clear();
                 this.oDashmpdAudioTable.Rows.Clear();
                 this.oDashmpdSegments.Clear();
-                string str1 = VideoDownloader.GetStringFromUrl(sManifestUrl, "Mozilla/5.0 (Windows NT 6.1; rv:59.0) Gecko/20100101 Firefox/59.0");
+                string str1 = this.GetStringFromUrl(sManifestUrl, "Mozilla/5.0 (Windows NT 6.1; rv:59.0) Gecko/20100101 Firefox/59.0");
                 XmlDocument xmlDocument = new XmlDocument();
                 xmlDocument.XmlResolver = null;
                 if (string.IsNullOrEmpty(str1))

@@ -717,6 +717,44 @@ namespace VideoGrabber
             }
         }
 
+        /// <summary>
+        /// Starts the downloads saved under this schedule id. The scheduled task runs the program
+        /// as "&lt;exe&gt; Fastisch &lt;scheduleId&gt;" and tmrIndividualDownload passes the id here.
+        /// </summary>
+        private void StartIndividualDownloadFromSchedule(string sScheduleId)
+        {
+            try
+            {
+                if (oScheduleWiseDownloads.ContainsKey(sScheduleId) == false)
+                {
+                    oErrorLog.Write("StartIndividualDownloadFromSchedule", "No downloads for schedule " + sScheduleId);
+                    return;
+                }
+
+                // The schedule's waiting downloads join the pending queue, which starts them within
+                // the active download limit now and the rest as other downloads finish.
+                int nCount = 0;
+                foreach (VideoDownloader oVD in oScheduleWiseDownloads[sScheduleId])
+                {
+                    if (oVD.DownloadState == VideoDownloader.enumDownloadState.Scheduled)
+                    {
+                        oVD.IsScheduledDownload = true;
+                        oVD.DownloadState = VideoDownloader.enumDownloadState.Pending;
+                        oVideoDownloader_UpdateStatus(oVD);
+                        nCount++;
+                    }
+                }
+                for (int i = 0; i < nCount; i++)
+                {
+                    CheckForPendingDownloadAndStart();
+                }
+            }
+            catch (Exception ex)
+            {
+                oErrorLog.Write("StartIndividualDownloadFromSchedule", ex.Message);
+            }
+        }
+
         private string[] ParseUrls(string[] sUrls)
         {
 

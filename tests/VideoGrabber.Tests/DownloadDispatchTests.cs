@@ -1,0 +1,105 @@
+using System;
+using System.Collections;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using Microsoft.Win32;
+using MiniJSON;
+using Xunit;
+
+namespace VideoGrabber.Tests
+{
+    /// <summary>
+    /// DownloadVideo's way to a page of an unknown site, and the JSON decoder the site parsers
+    /// rest on.
+    /// </summary>
+    public class DownloadDispatchTests : IDisposable
+    {
+        private readonly string sDir = Path.Combine(Path.GetTempPath(), "vg_dispatch_" + Guid.NewGuid().ToString("N"));
+        private readonly LocalServer oServer = new LocalServer();
+        private readonly ManualResetEvent oComplete = new ManualResetEvent(false);
+        private Exception oErrorSeen;
+        private string sId;
+
+        public DownloadDispatchTests()
+        {
+            Directory.CreateDirectory(sDir);
+        }
+
+        public void Dispose()
+        {
+            oServer.Dispose();
+            using (RegistryKey oKey = Registry.CurrentUser.OpenSubKey(Program.sRegistryLocation + "\\DownloadList", true))
+            {
+                if (oKey != null && sId != null)
+                {
+                    oKey.DeleteValue(sId, false);
+                }
+            }
+            try { Directory.Delete(sDir, true); } catch { }
+        }
+
+        [Fact]
+        public void PageLinkingAnMp4_DownloadsThatFileUnderThePageTitle()
+        {
+            byte[] oBody = LocalServer.MakeBody(200000, 3);
+            oServer.Add("/show/clip.mp4", oBody, "video/mp4");
+            string sPage = oServer.Add("/show/page.html",
+                "<html><head><title>Local Clip</title></head>\n<body>\n<video src=\"clip.mp4\" controls></video>\n</body></html>");
+
+            // As frmMain.4.cs DownloadFileFromUrl sets one up.
+            VideoDownloader oVD = new VideoDownloader();
+            sId = oVD.Id = Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + "-" + DateTime.Now.Millisecond;
+            oVD.Videourl = oVD.VideoTitle = sPage;
+            oVD.Location = sDir;
+            oVD.Quality = "Best Available";
+            oVD.Complete += (s, e) => oComplete.Set();
+            oVD.DownloadError += (s, ex) => { oErrorSeen = ex; };
+            oVD.Resume = false;
+            oVD.UseProxy = false;
+            oVD.DownloadState = VideoDownloader.enumDownloadState.Downloading;
+
+            oVD.DownloadVideo();
+
+            Assert.True(oComplete.WaitOne(TimeSpan.FromSeconds(60)), "no Complete; error: " + oErrorSeen);
+            Assert.Equal(Path.Combine(sDir, "Local Clip_large.mp4"), oVD.FileName);
+            Assert.Equal(oBody, File.ReadAllBytes(oVD.FileName));
+            Assert.Equal("Local Clip", oVD.VideoTitle);
+        }
+
+        [Fact]
+        public void JsonDecode_GivesTheTypesTheParsersCast()
+        {
+            CultureInfo oCulture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                // A decimal comma culture must not change how numbers are read.
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                Hashtable oRoot = (Hashtable)cJson.JsonDecode(
+                    " {\"video\": {\"formats\": [ {\"height\": 720, \"url\": \"http:\\/\\/h\\/a?x=1&y=2\"}, {} ]},"
+                    + " \"n\": [-2.5e1, 0.5, 3], \"s\": \"q\\\"b\\\\s\\u00e9\\n\\t\", \"t\": true, \"f\": false, \"z\": null, \"e\": []} ");
+
+                ArrayList oFormats = (ArrayList)((Hashtable)oRoot["video"])["formats"];
+                Hashtable oFirst = (Hashtable)oFormats[0];
+                Assert.Equal(720, Convert.ToInt32(oFirst["height"]));
+                Assert.Equal("http://h/a?x=1&y=2", (string)oFirst["url"]);
+                Assert.Empty((Hashtable)oFormats[1]);
+                Assert.Equal(new ArrayList { -25.0, 0.5, 3.0 }, (ArrayList)oRoot["n"]);
+                Assert.Equal("q\"b\\s\u00e9\n\t", oRoot["s"]);
+                Assert.Equal(true, oRoot["t"]);
+                Assert.Equal(false, oRoot["f"]);
+                Assert.True(oRoot.ContainsKey("z") && oRoot["z"] == null);
+                Assert.Empty((ArrayList)oRoot["e"]);
+
+                // Callers test for null before casting: text that is not JSON gives null.
+                Assert.Null(cJson.JsonDecode("{\"a\": [1, 2"));
+                Assert.Null(cJson.JsonDecode("{'a': 1}"));
+                Assert.Null(cJson.JsonDecode(""));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = oCulture;
+            }
+        }
+    }
+}

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace VideoGrabber.Tests
+{
+    /// <summary>
+    /// A small HTTP server on 127.0.0.1 that stands in for the video sites in tests. It serves the
+    /// bodies added with Add, answers Range requests with 206, and 404 for anything else.
+    /// </summary>
+    public sealed class LocalServer : IDisposable
+    {
+        private readonly HttpListener oListener = new HttpListener();
+        private readonly Dictionary<string, Tuple<byte[], string>> oContent = new Dictionary<string, Tuple<byte[], string>>();
+        public readonly List<string> lstRangeRequests = new List<string>();
+        public int nDelayPerChunkMs;
+
+        public LocalServer()
+        {
+            TcpListener oProbe = new TcpListener(IPAddress.Loopback, 0);
+            oProbe.Start();
+            Port = ((IPEndPoint)oProbe.LocalEndpoint).Port;
+            oProbe.Stop();
+            oListener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
+            oListener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public int Port { get; private set; }
+
+        public string Url(string sPath)
+        {
+            return "http://127.0.0.1:" + Port + sPath;
+        }
+
+        public string Add(string sPath, byte[] oBody, string sContentType)
+        {
+            lock (oContent)
+            {
+                oContent[sPath] = Tuple.Create(oBody, sContentType);
+            }
+            return Url(sPath);
+        }
+
+        public string Add(string sPath, string sText, string sContentType = "text/html")
+        {
+            return Add(sPath, Encoding.UTF8.GetBytes(sText), sContentType);
+        }
+
+        public static byte[] MakeBody(int nSize, int nSeed = 7)
+        {
+            byte[] oBody = new byte[nSize];
+            new Random(nSeed).NextBytes(oBody);
+            return oBody;
+        }
+
+        private void Serve()
+        {
+            while (oListener.IsListening)
+            {
+                HttpListenerContext oContext;
+                try
+                {
+                    oContext = oListener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                ThreadPool.QueueUserWorkItem(_ => Answer(oContext));
+            }
+        }
+
+        private void Answer(HttpListenerContext oContext)
+        {
+            try
+            {
+                Tuple<byte[], string> oItem;
+                lock (oContent)
+                {
+                    oContent.TryGetValue(oContext.Request.Url.AbsolutePath, out oItem);
+                }
+                HttpListenerResponse oResponse = oContext.Response;
+                if (oItem == null)
+                {
+                    oResponse.StatusCode = 404;
+                    oResponse.Close();
+                    return;
+                }
+                byte[] oBody = oItem.Item1;
+                long nStart = 0;
+                string sRange = oContext.Request.Headers["Range"];
+                if (!string.IsNullOrEmpty(sRange) && sRange.StartsWith("bytes="))
+                {
+                    lock (lstRangeRequests)
+                    {
+                        lstRangeRequests.Add(sRange);
+                    }
+                    nStart = long.Parse(sRange.Substring(6).Split('-')[0]);
+                    oResponse.StatusCode = 206;
+                    oResponse.AddHeader("Content-Range", "bytes " + nStart + "-" + (oBody.Length - 1) + "/" + oBody.Length);
+                }
+                oResponse.ContentType = oItem.Item2;
+                oResponse.AddHeader("Accept-Ranges", "bytes");
+                oResponse.ContentLength64 = oBody.Length - nStart;
+                if (oContext.Request.HttpMethod != "HEAD")
+                {
+                    for (long nPos = nStart; nPos < oBody.Length; nPos += 16384)
+                    {
+                        int nCount = (int)Math.Min(16384, oBody.Length - nPos);
+                        oResponse.OutputStream.Write(oBody, (int)nPos, nCount);
+                        if (nDelayPerChunkMs > 0)
+                        {
+                            Thread.Sleep(nDelayPerChunkMs);
+                        }
+                    }
+                }
+                oResponse.Close();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                oListener.Stop();
+                oListener.Close();
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}

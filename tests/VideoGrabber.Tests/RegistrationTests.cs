@@ -1,0 +1,288 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Xunit;
+
+namespace VideoGrabber.Tests
+{
+    /// <summary>
+    /// Builds stubs/LicenceServer and runs it on a free port on 127.0.0.1 for the class.
+    /// </summary>
+    public sealed class LicenceServerFixture : IDisposable
+    {
+        private readonly Process oProcess;
+        private readonly string sOutput = Path.Combine(Path.GetTempPath(), "vg-licenceserver-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> lstLines = new List<string>();
+
+        public string Url { get; private set; }
+
+        public LicenceServerFixture()
+        {
+            string sProject = Path.Combine(RepoRoot(), "stubs", "LicenceServer");
+            ProcessStartInfo oBuild = new ProcessStartInfo("dotnet", "build \"" + sProject + "\" -o \"" + sOutput + "\"");
+            oBuild.UseShellExecute = false;
+            oBuild.RedirectStandardOutput = true;
+            using (Process oBuildProcess = Process.Start(oBuild))
+            {
+                string sBuildOutput = oBuildProcess.StandardOutput.ReadToEnd();
+                oBuildProcess.WaitForExit();
+                if (oBuildProcess.ExitCode != 0)
+                {
+                    throw new Exception("Building the licence server stand-in failed: " + sBuildOutput);
+                }
+            }
+
+            Url = "http://127.0.0.1:" + RegistrationTests.FreePort() + "/";
+            string sExe = Path.Combine(sOutput, "LicenceServer.exe");
+            ProcessStartInfo oInfo = Type.GetType("Mono.Runtime") != null
+                ? new ProcessStartInfo("mono", "\"" + sExe + "\" " + Url)
+                : new ProcessStartInfo(sExe, Url);
+            oInfo.UseShellExecute = false;
+            oInfo.RedirectStandardOutput = true;
+            oProcess = Process.Start(oInfo);
+            oProcess.OutputDataReceived += (s, e) =>
+            {
+                if (e.Data != null)
+                {
+                    lock (lstLines)
+                    {
+                        lstLines.Add(e.Data);
+                    }
+                }
+            };
+            oProcess.BeginOutputReadLine();
+            for (int i = 0; i < 300 && !Lines().Any(s => s.StartsWith("Listening on")); i++)
+            {
+                Thread.Sleep(100);
+            }
+            if (!Lines().Any(s => s.StartsWith("Listening on")))
+            {
+                Dispose();
+                throw new Exception("The licence server stand-in did not start.");
+            }
+        }
+
+        /// <summary>
+        /// The number of keys the server has answered so far.
+        /// </summary>
+        public int RequestCount
+        {
+            get { return Lines().Count(s => s.StartsWith("refused")); }
+        }
+
+        private List<string> Lines()
+        {
+            lock (lstLines)
+            {
+                return new List<string>(lstLines);
+            }
+        }
+
+        private static string RepoRoot([CallerFilePath] string sThisFile = "")
+        {
+            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(sThisFile), "..", ".."));
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                if (oProcess != null && !oProcess.HasExited)
+                {
+                    oProcess.Kill();
+                    oProcess.WaitForExit(5000);
+                }
+                Directory.Delete(sOutput, true);
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+
+    public class RegistrationTests : IClassFixture<LicenceServerFixture>
+    {
+        private const string sWellFormedKey = "VG7K2-M4P9Q-X3T8R-W6Y1Z-B5N2C-H8J4L-D";
+        private static readonly ResourceManager oResources = new ResourceManager("VideoGrabber.Properties.Resources", typeof(Program).Assembly);
+        private readonly LicenceServerFixture oServer;
+
+        public RegistrationTests(LicenceServerFixture oServer)
+        {
+            this.oServer = oServer;
+        }
+
+        [Fact]
+        public void WellFormedKeyIsRefusedByTheStandInAndNothingIsSaved()
+        {
+            RunWithRegisterForm(oServer.Url, (oMain, oRegister) =>
+            {
+                int nDays = Program.nDaysRemaining;
+                int nRequests = oServer.RequestCount;
+
+                List<string> lstShown = ClickRegisterNow(oRegister, sWellFormedKey);
+
+                Assert.Equal(nRequests + 1, oServer.RequestCount);
+                Assert.Equal(new[] { Text("Register_EnterKeyProper") }, lstShown);
+                AssertStillUnregistered(oMain);
+                Assert.Equal(nDays, Program.nDaysRemaining);
+            });
+        }
+
+        [Fact]
+        public void ShortKeyNeverReachesTheServerAndStoppedServerIsARefusal()
+        {
+            RunWithRegisterForm(oServer.Url, (oMain, oRegister) =>
+            {
+                int nRequests = oServer.RequestCount;
+                List<string> lstShown = ClickRegisterNow(oRegister, "VG7K2-M4P9Q");
+                Assert.Equal(new[] { Text("Register_EnterKeyProper") }, lstShown);
+                Assert.Equal(nRequests, oServer.RequestCount);
+                AssertStillUnregistered(oMain);
+            });
+
+            RunWithRegisterForm("http://127.0.0.1:" + FreePort() + "/", (oMain, oRegister) =>
+            {
+                List<string> lstShown = ClickRegisterNow(oRegister, sWellFormedKey);
+                Assert.Equal(new[] { Text("Main_UnKnownError") }, lstShown);
+                AssertStillUnregistered(oMain);
+            });
+        }
+
+        [Fact]
+        public void TrialDaysComeFromTheStoredFirstRunDate()
+        {
+            RunInTestRegistry(() =>
+            {
+                string[] sFirstRuns = { null, DateTime.Today.AddDays(-10).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+                    DateTime.Today.AddDays(-40).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+                    DateTime.Today.AddDays(5).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) };
+                int[] nExpected = { Program.nTrialDays, Program.nTrialDays - 10, 0, 0 };
+                for (int i = 0; i < sFirstRuns.Length; i++)
+                {
+                    using (RegistryKey oKey = Registry.CurrentUser.CreateSubKey(Program.sRegistryLocation))
+                    {
+                        if (sFirstRuns[i] == null)
+                        {
+                            oKey.DeleteValue("FirstRun", false);
+                        }
+                        else
+                        {
+                            oKey.SetValue("FirstRun", sFirstRuns[i]);
+                        }
+                    }
+                    Program.ReadSettings();
+                    Assert.Equal(nExpected[i], Program.nDaysRemaining);
+                    Assert.Equal(nExpected[i] == 0, Program.bExpired);
+                    Assert.False(Program.bRegistered);
+                }
+            });
+        }
+
+        private static void AssertStillUnregistered(frmMain oMain)
+        {
+            Assert.False(Program.bRegistered);
+            Assert.Contains("(" + Text("Main_UnRegistered") + ")", oMain.Text);
+            using (RegistryKey oKey = Registry.CurrentUser.OpenSubKey(Program.sRegistryLocation))
+            {
+                Assert.True(oKey == null || (oKey.GetValue("RegistrationKey") == null && Convert.ToInt32(oKey.GetValue("RegistrationStatus", 0)) == 0));
+            }
+        }
+
+        private static void RunWithRegisterForm(string sServerUrl, Action<frmMain, frmRegister> oTest)
+        {
+            string sOldUrl = Program.sLicenceServerUrl;
+            frmMain oOldMain = Program.oFrmMain;
+            Program.sLicenceServerUrl = sServerUrl;
+            try
+            {
+                RunInTestRegistry(() =>
+                {
+                    // frmMain fills this shared list in its constructor; it holds one form's entries.
+                    Program.oScheduleTypeDict.Clear();
+                    using (frmMain oMain = new frmMain())
+                    using (frmRegister oRegister = new frmRegister())
+                    {
+                        oTest(oMain, oRegister);
+                    }
+                });
+            }
+            finally
+            {
+                Program.sLicenceServerUrl = sOldUrl;
+                Program.oFrmMain = oOldMain;
+            }
+        }
+
+        /// <summary>
+        /// Runs the test with the program's registry key moved to a key of its own, unregistered.
+        /// </summary>
+        private static void RunInTestRegistry(Action oTest)
+        {
+            string sOldSub = Program.sRegistrySubLocation;
+            Program.sRegistrySubLocation = "VideoGrabberTests\\" + Guid.NewGuid().ToString("N");
+            Program.bRegistered = false;
+            try
+            {
+                oTest();
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(Program.sRegistryLocation, false);
+                Program.sRegistrySubLocation = sOldSub;
+                Program.bRegistered = false;
+            }
+        }
+
+        /// <summary>
+        /// Types the key into frmRegister and clicks Register Now, closing (and returning the texts
+        /// of) the message boxes it shows. Mono's message box keeps its text in msgbox_text.
+        /// </summary>
+        private static List<string> ClickRegisterNow(frmRegister oRegister, string sKey)
+        {
+            ((TextBox)typeof(frmRegister).GetField("txtKey", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(oRegister)).Text = sKey;
+            List<string> lstShown = new List<string>();
+            using (System.Windows.Forms.Timer oTimer = new System.Windows.Forms.Timer())
+            {
+                oTimer.Interval = 100;
+                oTimer.Tick += (s, e) =>
+                {
+                    Form oBox = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+                    if (oBox != null)
+                    {
+                        lstShown.Add((string)oBox.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(oBox));
+                        oBox.Close();
+                    }
+                };
+                oTimer.Start();
+                typeof(frmRegister).GetMethod("btnRegisterNow_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(oRegister, new object[] { oRegister, EventArgs.Empty });
+                oTimer.Stop();
+            }
+            return lstShown;
+        }
+
+        private static string Text(string sName)
+        {
+            return oResources.GetString(sName);
+        }
+
+        internal static int FreePort()
+        {
+            TcpListener oProbe = new TcpListener(IPAddress.Loopback, 0);
+            oProbe.Start();
+            int nPort = ((IPEndPoint)oProbe.LocalEndpoint).Port;
+            oProbe.Stop();
+            return nPort;
+        }
+    }
+}
