@@ -399,6 +399,7 @@ namespace VideoGrabber
                     process.BeginErrorReadLine();
 
                     process.WaitForExit();
+                    Program.oErrorLog.Write("Update", "exit code " + process.ExitCode, "VideoDownloadHelper");
 
                     process.Dispose();
                                      

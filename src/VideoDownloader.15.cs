@@ -689,7 +689,7 @@ namespace VideoGrabber
                                             }
                                             else if (trimMatched.StartsWith("/"))
                                             {
-                                                matched = uri.Scheme + "://" + uri.Host + matched;
+                                                matched = uri.Scheme + "://" + uri.Authority + matched;
                                             }
                                             else
                                             {

@@ -112,10 +112,9 @@ namespace VideoGrabber
         // Quality names are compared in lower case without spaces, so "Best Available" matches.
         private readonly string sBestAvailable = "bestavailable";
 
-        // Shared by the page fetches (GetStringFromUrl is static).
-        private static bool bDirectDownload;
-        private static CookieContainer oCookieContainerClassLevel;
-        private static List<string> lstDirectDownloadContentTypes;
+        private bool bDirectDownload;
+        private CookieContainer oCookieContainerClassLevel;
+        private List<string> lstDirectDownloadContentTypes;
 
         private DataTable oAudioTable;
         private DataTable oAlternateAudioTable;

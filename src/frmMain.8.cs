@@ -211,7 +211,7 @@ namespace VideoGrabber
                     {
                         // Cancelled reports a paused download as paused, not aborted.
                         oVD.DownloadState = VideoDownloader.enumDownloadState.Paused;
-                        oVD.Cancel = true;
+                        oVD.Pause = true;
                         oVD.SaveDetail();
                     }
                     else if (oVD.DownloadState != VideoDownloader.enumDownloadState.Completed
@@ -246,12 +246,10 @@ namespace VideoGrabber
         }
 
         /// <summary>
-        /// Removes the checked rows. A completed download is kept as history; any other is
-        /// stopped and its saved entry deleted.
+        /// Removes the checked rows; their downloads are stopped and kept as history.
         /// </summary>
         private void btnRemove_Click(object sender, EventArgs e)
         {
-            RegistryKey objKey = null;
             try
             {
                 if (gvDownloadList.Rows.Count == 0)
@@ -261,7 +259,6 @@ namespace VideoGrabber
                 }
 
                 bool bIsAnyDataSelected = false;
-                objKey = Registry.CurrentUser.CreateSubKey(Program.sRegistryLocation + "\\DownloadList");
                 for (int i = gvDownloadList.RowCount - 1; i >= 0; i--)
                 {
                     if (gvDownloadList.Rows[i].Cells[0].EditedFormattedValue == null || !Convert.ToBoolean(gvDownloadList.Rows[i].Cells[0].EditedFormattedValue))
@@ -273,22 +270,17 @@ namespace VideoGrabber
                     if (oDownloadDict.ContainsKey(sId))
                     {
                         VideoDownloader oVD = oDownloadDict[sId];
-                        if (oVD.DownloadState == VideoDownloader.enumDownloadState.Completed)
-                        {
-                            oVD.History = true;
-                            oVD.SaveDetail();
-                            Program.nHistoryCount++;
-                        }
-                        else
+                        if (oVD.DownloadState == VideoDownloader.enumDownloadState.Downloading)
                         {
                             oVD.Cancel = true;
-                            objKey.DeleteValue(sId, false);
                         }
                         if (oDictConvertorList.ContainsKey(sId))
                         {
                             oDictConvertorList.Remove(sId);
                         }
+                        oVD.Remove();
                         oDownloadDict.Remove(sId);
+                        Program.nHistoryCount++;
                     }
                     gvDownloadList.Rows.RemoveAt(i);
                 }
@@ -305,13 +297,6 @@ namespace VideoGrabber
             catch (Exception ex)
             {
                 oErrorLog.Write("btnRemove_Click", ex.Message);
-            }
-            finally
-            {
-                if (objKey != null)
-                {
-                    objKey.Close();
-                }
             }
         }
 

@@ -228,6 +228,96 @@ namespace VideoGrabber.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Video file:.
+        /// </summary>
+        internal static string Convert_File {
+            get {
+                return ResourceManager.GetString("Convert_File", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Please select a video file to convert..
+        /// </summary>
+        internal static string Convert_SelectFile {
+            get {
+                return ResourceManager.GetString("Convert_SelectFile", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Please enter your user name and password..
+        /// </summary>
+        internal static string Credentials_EnterUserPass {
+            get {
+                return ResourceManager.GetString("Credentials_EnterUserPass", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Sign-in failed. Please check your user name and password..
+        /// </summary>
+        internal static string Credentials_LoginFailed {
+            get {
+                return ResourceManager.GetString("Credentials_LoginFailed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to This video can only be downloaded after signing in. Please enter your user na....
+        /// </summary>
+        internal static string Credentials_Message {
+            get {
+                return ResourceManager.GetString("Credentials_Message", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Password:.
+        /// </summary>
+        internal static string Credentials_Password {
+            get {
+                return ResourceManager.GetString("Credentials_Password", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Sign In.
+        /// </summary>
+        internal static string Credentials_Title {
+            get {
+                return ResourceManager.GetString("Credentials_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to User name:.
+        /// </summary>
+        internal static string Credentials_UserName {
+            get {
+                return ResourceManager.GetString("Credentials_UserName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Cancel.
+        /// </summary>
+        internal static string Dialog_Cancel {
+            get {
+                return ResourceManager.GetString("Dialog_Cancel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to OK.
+        /// </summary>
+        internal static string Dialog_OK {
+            get {
+                return ResourceManager.GetString("Dialog_OK", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
         internal static System.Drawing.Bitmap down_arrow {
@@ -1886,6 +1976,24 @@ namespace VideoGrabber.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The quality you chose is not available for this video. Please select one of t....
+        /// </summary>
+        internal static string Quality_SelectQuality {
+            get {
+                return ResourceManager.GetString("Quality_SelectQuality", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select Quality.
+        /// </summary>
+        internal static string Quality_Title {
+            get {
+                return ResourceManager.GetString("Quality_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Already have a registration key?.
         /// </summary>
         internal static string Register_Alreadykey {
@@ -2175,6 +2283,24 @@ namespace VideoGrabber.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Browse....
+        /// </summary>
+        internal static string Settings_Browse {
+            get {
+                return ResourceManager.GetString("Settings_Browse", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Download folder:.
+        /// </summary>
+        internal static string Settings_DownloadFolder {
+            get {
+                return ResourceManager.GetString("Settings_DownloadFolder", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Maximum active downloads.
         /// </summary>
         internal static string Settings_MaxActiveDownload {
@@ -2184,11 +2310,38 @@ namespace VideoGrabber.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Address:.
+        /// </summary>
+        internal static string Settings_ProxyAddress {
+            get {
+                return ResourceManager.GetString("Settings_ProxyAddress", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Port:.
+        /// </summary>
+        internal static string Settings_ProxyPort {
+            get {
+                return ResourceManager.GetString("Settings_ProxyPort", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to The new language is used after {0} restarts. Do you want to restart it now?.
         /// </summary>
         internal static string Settings_RestartForLanguageChange {
             get {
                 return ResourceManager.GetString("Settings_RestartForLanguageChange", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Use a proxy server.
+        /// </summary>
+        internal static string Settings_UseProxy {
+            get {
+                return ResourceManager.GetString("Settings_UseProxy", resourceCulture);
             }
         }
         
@@ -2283,6 +2436,15 @@ namespace VideoGrabber.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to {0} has been updated to version {1}..
+        /// </summary>
+        internal static string Updated_Message {
+            get {
+                return ResourceManager.GetString("Updated_Message", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Icon similar to (Icon).
         /// </summary>
         internal static System.Drawing.Icon Vg {
@@ -2366,6 +2528,33 @@ namespace VideoGrabber.Properties {
         internal static string VideoDownload_NotSupported {
             get {
                 return ResourceManager.GetString("VideoDownload_NotSupported", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Reading the list of videos....
+        /// </summary>
+        internal static string VideoList_Loading {
+            get {
+                return ResourceManager.GetString("VideoList_Loading", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Check the videos you want to download:.
+        /// </summary>
+        internal static string VideoList_Message {
+            get {
+                return ResourceManager.GetString("VideoList_Message", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select Videos.
+        /// </summary>
+        internal static string VideoList_Title {
+            get {
+                return ResourceManager.GetString("VideoList_Title", resourceCulture);
             }
         }
     }

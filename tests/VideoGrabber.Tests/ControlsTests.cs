@@ -22,7 +22,7 @@ namespace VideoGrabber.Tests
         {
             using (frmRegister oForm = new frmRegister())
             {
-                Button3State btnClose = Field<Button3State>(oForm, "btnClose");
+                Button3State btnClose = UiTest.Field<Button3State>(oForm, "btnClose");
                 // One colour per state image, so the drawn state can be told apart.
                 btnClose.NormalImage = Solid(Color.Red, btnClose.Size);
                 btnClose.HoverImage = Solid(Color.Lime, btnClose.Size);
@@ -47,68 +47,64 @@ namespace VideoGrabber.Tests
         [Fact]
         public void MainTabs_ClickedTabGoesDownAndTheOtherTabComesUp()
         {
-            frmMain oForm = NewMainForm();
-            try
+            UiTest.InTestRegistry(sFolder =>
             {
-                TabButton3State tabAddUrl = Field<TabButton3State>(oForm, "tabAddUrl");
-                TabButton3State tabDownloadList = Field<TabButton3State>(oForm, "tabDownloadList");
-                List<eButtonState> lstStates = new List<eButtonState>();
-                tabDownloadList.StateUpdated += (sender, state) => lstStates.Add(state);
+                using (frmMain oForm = NewMainForm())
+                {
+                    TabButton3State tabAddUrl = UiTest.Field<TabButton3State>(oForm, "tabAddUrl");
+                    TabButton3State tabDownloadList = UiTest.Field<TabButton3State>(oForm, "tabDownloadList");
+                    List<eButtonState> lstStates = new List<eButtonState>();
+                    tabDownloadList.StateUpdated += (sender, state) => lstStates.Add(state);
 
-                Click(tabDownloadList);
-                Assert.Equal(eButtonState.Down, lstStates[lstStates.Count - 1]);
-                Assert.True(tabDownloadList.Checked);
-                Assert.False(tabAddUrl.Checked);
+                    Click(tabDownloadList);
+                    Assert.Equal(eButtonState.Down, lstStates[lstStates.Count - 1]);
+                    Assert.True(tabDownloadList.Checked);
+                    Assert.False(tabAddUrl.Checked);
 
-                Click(tabAddUrl);
-                Assert.Equal(eButtonState.Normal, lstStates[lstStates.Count - 1]);
-                Assert.False(tabDownloadList.Checked);
-            }
-            finally
-            {
-                oForm.Dispose();
-            }
+                    Click(tabAddUrl);
+                    Assert.Equal(eButtonState.Normal, lstStates[lstStates.Count - 1]);
+                    Assert.False(tabDownloadList.Checked);
+                }
+            });
         }
 
         [Fact]
         public void DownloadGridHeaderCheckBox_ChecksAndClearsEveryRow()
         {
-            frmMain oForm = NewMainForm();
-            try
+            UiTest.InTestRegistry(sFolder =>
             {
-                DataGridView gvDownloadList = Field<DataGridView>(oForm, "gvDownloadList");
-                gvDownloadList.Rows.Clear();
-                for (int i = 0; i < 3; i++)
+                using (frmMain oForm = NewMainForm())
                 {
-                    int nRow = gvDownloadList.Rows.Add();
-                    gvDownloadList.Rows[nRow].Cells["Id"].Value = "row" + i;
-                }
-                Rectangle oHeader = gvDownloadList.GetCellDisplayRectangle(0, -1, false);
-                Point oPoint = new Point(oHeader.X + oHeader.Width / 2, oHeader.Y + oHeader.Height / 2);
+                    DataGridView gvDownloadList = UiTest.Field<DataGridView>(oForm, "gvDownloadList");
+                    for (int i = 0; i < 3; i++)
+                    {
+                        int nRow = gvDownloadList.Rows.Add();
+                        gvDownloadList.Rows[nRow].Cells["Id"].Value = "row" + i;
+                    }
+                    Rectangle oHeader = gvDownloadList.GetCellDisplayRectangle(0, -1, false);
+                    Point oPoint = new Point(oHeader.X + oHeader.Width / 2, oHeader.Y + oHeader.Height / 2);
 
-                SendMouse(gvDownloadList, WM_LBUTTONDOWN, oPoint);
-                SendMouse(gvDownloadList, WM_LBUTTONUP, oPoint);
-                foreach (DataGridViewRow oRow in gvDownloadList.Rows)
-                {
-                    Assert.True(Convert.ToBoolean(oRow.Cells[0].EditedFormattedValue));
-                }
+                    SendMouse(gvDownloadList, WM_LBUTTONDOWN, oPoint);
+                    SendMouse(gvDownloadList, WM_LBUTTONUP, oPoint);
+                    foreach (DataGridViewRow oRow in gvDownloadList.Rows)
+                    {
+                        Assert.True(Convert.ToBoolean(oRow.Cells[0].EditedFormattedValue));
+                    }
 
-                SendMouse(gvDownloadList, WM_LBUTTONDOWN, oPoint);
-                SendMouse(gvDownloadList, WM_LBUTTONUP, oPoint);
-                foreach (DataGridViewRow oRow in gvDownloadList.Rows)
-                {
-                    Assert.False(Convert.ToBoolean(oRow.Cells[0].EditedFormattedValue));
+                    SendMouse(gvDownloadList, WM_LBUTTONDOWN, oPoint);
+                    SendMouse(gvDownloadList, WM_LBUTTONUP, oPoint);
+                    foreach (DataGridViewRow oRow in gvDownloadList.Rows)
+                    {
+                        Assert.False(Convert.ToBoolean(oRow.Cells[0].EditedFormattedValue));
+                    }
                 }
-            }
-            finally
-            {
-                oForm.Dispose();
-            }
+            });
         }
 
+        // The main window as the program builds it, not shown (its Load is not what is tested).
         private static frmMain NewMainForm()
         {
-            // frmMain fills this static list in its constructor, as once per process.
+            // frmMain fills this static list in its constructor, once per process in the program.
             Program.oScheduleTypeDict.Clear();
             frmMain oForm = new frmMain();
             IntPtr hHandle = oForm.Handle;
@@ -162,11 +158,6 @@ namespace VideoGrabber.Tests
                 oMethod = oType.GetMethod(sName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
             }
             oMethod.Invoke(oObject, oArgs);
-        }
-
-        private static T Field<T>(object oObject, string sName)
-        {
-            return (T)oObject.GetType().GetField(sName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(oObject);
         }
     }
 }

@@ -93,6 +93,7 @@ namespace VideoGrabber.Tests
                 }
                 byte[] oBody = oItem.Item1;
                 long nStart = 0;
+                long nEnd = oBody.Length - 1;
                 string sRange = oContext.Request.Headers["Range"];
                 if (!string.IsNullOrEmpty(sRange) && sRange.StartsWith("bytes="))
                 {
@@ -100,18 +101,23 @@ namespace VideoGrabber.Tests
                     {
                         lstRangeRequests.Add(sRange);
                     }
-                    nStart = long.Parse(sRange.Substring(6).Split('-')[0]);
+                    string[] sParts = sRange.Substring(6).Split('-');
+                    nStart = long.Parse(sParts[0]);
+                    if (sParts[1].Length > 0)
+                    {
+                        nEnd = Math.Min(nEnd, long.Parse(sParts[1]));
+                    }
                     oResponse.StatusCode = 206;
-                    oResponse.AddHeader("Content-Range", "bytes " + nStart + "-" + (oBody.Length - 1) + "/" + oBody.Length);
+                    oResponse.AddHeader("Content-Range", "bytes " + nStart + "-" + nEnd + "/" + oBody.Length);
                 }
                 oResponse.ContentType = oItem.Item2;
                 oResponse.AddHeader("Accept-Ranges", "bytes");
-                oResponse.ContentLength64 = oBody.Length - nStart;
+                oResponse.ContentLength64 = nEnd + 1 - nStart;
                 if (oContext.Request.HttpMethod != "HEAD")
                 {
-                    for (long nPos = nStart; nPos < oBody.Length; nPos += 16384)
+                    for (long nPos = nStart; nPos <= nEnd; nPos += 16384)
                     {
-                        int nCount = (int)Math.Min(16384, oBody.Length - nPos);
+                        int nCount = (int)Math.Min(16384, nEnd + 1 - nPos);
                         oResponse.OutputStream.Write(oBody, (int)nPos, nCount);
                         if (nDelayPerChunkMs > 0)
                         {

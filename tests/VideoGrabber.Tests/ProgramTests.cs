@@ -38,7 +38,7 @@ namespace VideoGrabber.Tests
             string sOldAddress = Program.sAddress;
             int nOldPort = Program.nPort, nOldMax = Program.nMaxActiveDownload, nOldHistory = Program.nMaxHistoryCount;
             string sFolder = Path.Combine(Path.GetTempPath(), "vg-settings-" + Guid.NewGuid().ToString("N"));
-            Program.sRegistrySubLocation = "VideoGrabberTests\\" + Guid.NewGuid().ToString("N");
+            Program.sRegistrySubLocation = "VideoGrabberTests" + Guid.NewGuid().ToString("N");
             try
             {
                 Program.sLocation = sFolder;

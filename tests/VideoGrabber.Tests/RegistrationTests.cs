@@ -148,7 +148,7 @@ namespace VideoGrabber.Tests
                 List<string> lstShown = ClickRegisterNow(oRegister, "VG7K2-M4P9Q");
                 Assert.Equal(new[] { Text("Register_EnterKeyProper") }, lstShown);
                 Assert.Equal(nRequests, oServer.RequestCount);
-                AssertStillUnregistered(oMain);
+                Assert.False(Program.bRegistered);
             });
 
             RunWithRegisterForm("http://127.0.0.1:" + FreePort() + "/", (oMain, oRegister) =>
@@ -230,7 +230,7 @@ namespace VideoGrabber.Tests
         private static void RunInTestRegistry(Action oTest)
         {
             string sOldSub = Program.sRegistrySubLocation;
-            Program.sRegistrySubLocation = "VideoGrabberTests\\" + Guid.NewGuid().ToString("N");
+            Program.sRegistrySubLocation = "VideoGrabberTests" + Guid.NewGuid().ToString("N");
             Program.bRegistered = false;
             try
             {
