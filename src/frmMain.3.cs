@@ -108,7 +108,7 @@ namespace VideoGrabber
                             {
                                 DataGridViewTextBoxCell txtCell = new DataGridViewTextBoxCell();
                                 txtCell.Value = Convert.ToString(row.Cells["Status"].Value);
-                                row.Cells["Status"] = txtCell;
+                                ReplaceCell(row, "Status", txtCell);
                             }
                         }
                     }

@@ -703,13 +703,13 @@ namespace VideoGrabber
                     // cell, and only when the copy is unregistered and the message asks to
                     // register. Every other message puts back a plain text cell, which also
                     // removes an earlier link.
-                    oDr.Cells["Status"] = oCellLink;
+                    ReplaceCell(oDr, "Status", oCellLink);
                 }
                 else
                 {
                     DataGridViewTextBoxCell oCell = new DataGridViewTextBoxCell();
                     oCell.Value = sMessage;
-                    oDr.Cells["Status"] = oCell;
+                    ReplaceCell(oDr, "Status", oCell);
                 }
             }
             catch (Exception ex)

@@ -923,7 +923,7 @@ namespace VideoGrabber
                                 // The cell object is swapped for a link cell so only this row's
                                 // Status becomes clickable. All three link colours are equal, so
                                 // hover and visited states look the same.
-                                oRow.Cells["Status"] = oCell;
+                                ReplaceCell(oRow, "Status", oCell);
                                 if (Program.ShowDownloadComplete)
                                 {
                                     frmDownloadComplete obj = new frmDownloadComplete();

@@ -30,7 +30,8 @@ namespace VideoGrabber
 
                 // A scheduled task starts the program as "<exe> Fastisch <scheduleId>": it runs
                 // in the tray and tmrIndividualDownload starts that schedule's downloads.
-                if (Environment.GetCommandLineArgs().Length > 2)
+                string[] sCommandLine = Environment.GetCommandLineArgs();
+                if (sCommandLine.Length > 2 && sCommandLine[1] == "Fastisch")
                 {
                     bAutostartminimized = true;
                     tmrIndividualDownload.Enabled = true;
@@ -407,6 +408,20 @@ namespace VideoGrabber
             catch (Exception ex)
             {
                 oErrorLog.Write("gvDownloadList_CellPainting", ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Puts oCell in place of the row's cell in sColumn. Mono's cell collection inserts a cell
+        /// set through its indexer instead of replacing the old one, so the old one is taken out.
+        /// </summary>
+        private void ReplaceCell(DataGridViewRow oRow, string sColumn, DataGridViewCell oCell)
+        {
+            DataGridViewCell oOldCell = oRow.Cells[sColumn];
+            oRow.Cells[sColumn] = oCell;
+            if (oRow.Cells.Contains(oOldCell))
+            {
+                oRow.Cells.Remove(oOldCell);
             }
         }
         #endregion

@@ -44,9 +44,12 @@ namespace VideoGrabber.Tests
                             UiTest.Field<Button3State>(oQuality, "btnOk").PerformClick();
                         }))
                         {
-                            Assert.True(oMain.StartDownload(sPageUrl));
+                            // StartDownload tells that the Task Scheduler service is not running (never under Mono).
+                            bool bStarted = false;
+                            UiTest.AnswerMessageBoxes(() => bStarted = oMain.StartDownload(sPageUrl));
+                            Assert.True(bStarted);
                             VideoDownloader oVD = UiTest.Field<Dictionary<string, VideoDownloader>>(oMain, "oDownloadDict").Values.Single();
-                            Assert.True(UiTest.WaitFor(() => oVD.DownloadState == VideoDownloader.enumDownloadState.Completed, 60000), "state " + oVD.DownloadState);
+                            Assert.True(UiTest.WaitFor(() => oVD.DownloadState == VideoDownloader.enumDownloadState.Completed, 60000), "state " + oVD.DownloadState + " offered " + (lstOffered == null ? "null" : string.Join(",", lstOffered)) + " status " + oVD.Status + " file " + oVD.FileName);
 
                             Assert.Equal(new[] { Properties.Resources.Main_QualityLarge, Properties.Resources.Main_QualitySmall }, lstOffered);
                             Assert.Equal(Path.Combine(sFolder, "Quality Clip_Small.mp4"), oVD.FileName);
@@ -70,8 +73,6 @@ namespace VideoGrabber.Tests
                     Program.sLocation = Path.Combine(sFolder, "missing");
                     using (frmMain oMain = UiTest.NewMainForm())
                     {
-                        Button3State btnDownload = UiTest.Field<Button3State>(oMain, "btnDownload");
-                        UiTest.Field<TextBox>(oMain, "txtVideoUrl").Text = sUrl;
                         List<string> lstShown;
                         string sShownLocation = null;
                         using (WhenOpen<frmSettings>(oSettings =>
@@ -81,7 +82,7 @@ namespace VideoGrabber.Tests
                             UiTest.Field<Button3State>(oSettings, "btnOk").PerformClick();
                         }))
                         {
-                            lstShown = UiTest.AnswerMessageBoxes(() => btnDownload.PerformClick());
+                            lstShown = UiTest.AnswerMessageBoxes(() => oMain.StartDownload(sUrl));
                         }
                         Assert.Equal(new[] { Properties.Resources.Main_VerifyLocation }, lstShown);
                         Assert.Equal(Path.Combine(sFolder, "missing"), sShownLocation);
@@ -92,7 +93,7 @@ namespace VideoGrabber.Tests
                             Assert.Equal(sChosen, Convert.ToString(oKey.GetValue("Location")));
                         }
 
-                        btnDownload.PerformClick();
+                        UiTest.AnswerMessageBoxes(() => oMain.StartDownload(sUrl));
                         VideoDownloader oVD = UiTest.Field<Dictionary<string, VideoDownloader>>(oMain, "oDownloadDict").Values.Single();
                         Assert.True(UiTest.WaitFor(() => oVD.DownloadState == VideoDownloader.enumDownloadState.Completed, 60000), "state " + oVD.DownloadState);
                         Assert.Equal(sChosen, Path.GetDirectoryName(oVD.FileName));
@@ -112,7 +113,9 @@ namespace VideoGrabber.Tests
                 {
                     using (frmMain oMain = UiTest.NewMainForm())
                     {
-                        Assert.True(oMain.StartDownload(sUrl));
+                        bool bStarted = false;
+                        UiTest.AnswerMessageBoxes(() => bStarted = oMain.StartDownload(sUrl));
+                        Assert.True(bStarted);
                         VideoDownloader oVD = UiTest.Field<Dictionary<string, VideoDownloader>>(oMain, "oDownloadDict").Values.Single();
                         Assert.True(UiTest.WaitFor(() => oVD.DownloadState == VideoDownloader.enumDownloadState.Completed, 60000), "state " + oVD.DownloadState);
                         // Removing a completed download keeps it as history.

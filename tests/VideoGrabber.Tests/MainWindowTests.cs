@@ -30,7 +30,8 @@ namespace VideoGrabber.Tests
                     {
                         DataGridView gvDownloadList = UiTest.Field<DataGridView>(oMain, "gvDownloadList");
                         UiTest.Field<TextBox>(oMain, "txtVideoUrl").Text = sFirstUrl + Environment.NewLine + sSecondUrl;
-                        UiTest.Field<Button3State>(oMain, "btnDownload").PerformClick();
+                        // Under Mono the Task Scheduler service reads as not running, and the warning is answered.
+                        UiTest.AnswerMessageBoxes(() => UiTest.Field<Button3State>(oMain, "btnDownload").PerformClick());
 
                         Assert.Equal(2, gvDownloadList.RowCount);
                         Assert.True(UiTest.WaitFor(() => Enumerable.Range(0, 2).All(i => Downloader(oMain, i).DownloadState == VideoDownloader.enumDownloadState.Completed)));
@@ -79,7 +80,7 @@ namespace VideoGrabber.Tests
                     {
                         DataGridView gvDownloadList = UiTest.Field<DataGridView>(oMain, "gvDownloadList");
                         UiTest.Field<TextBox>(oMain, "txtVideoUrl").Text = sUrl;
-                        UiTest.Field<Button3State>(oMain, "btnDownload").PerformClick();
+                        UiTest.AnswerMessageBoxes(() => UiTest.Field<Button3State>(oMain, "btnDownload").PerformClick());
                         VideoDownloader oVD = Downloader(oMain, 0);
                         Assert.True(UiTest.WaitFor(() => oVD.Progress > 0));
 

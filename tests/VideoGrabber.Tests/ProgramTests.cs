@@ -32,71 +32,61 @@ namespace VideoGrabber.Tests
         [Fact]
         public void SettingsAreSavedAndReadBackThroughTheRegistry()
         {
-            string sOldSub = Program.sRegistrySubLocation;
-            string sOldLocation = Program.sLocation, sOldQuality = Program.sQuality, sOldLanguage = Program.sLanguageCode;
             bool bOldProxy = Program.bUseProxy, bOldShow = Program.ShowDownloadComplete;
-            string sOldAddress = Program.sAddress;
+            string sOldAddress = Program.sAddress, sOldQuality = Program.sQuality, sOldLanguage = Program.sLanguageCode;
             int nOldPort = Program.nPort, nOldMax = Program.nMaxActiveDownload, nOldHistory = Program.nMaxHistoryCount;
-            string sFolder = Path.Combine(Path.GetTempPath(), "vg-settings-" + Guid.NewGuid().ToString("N"));
-            Program.sRegistrySubLocation = "VideoGrabberTests" + Guid.NewGuid().ToString("N");
             try
             {
-                Program.sLocation = sFolder;
-                Program.bUseProxy = true;
-                Program.sAddress = "127.0.0.1";
-                Program.nPort = 8118;
-                Program.nMaxActiveDownload = 3;
-                Program.sQuality = "HD 720";
-                Program.nMaxHistoryCount = 25;
-                Program.ShowDownloadComplete = false;
-                Assert.True(Program.SaveSettings());
-
-                // The language menu writes its choice itself (frmMain.SaveLanguagueSettings).
-                using (RegistryKey oKey = Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey(Program.sRegistrySubLocation))
+                UiTest.InTestRegistry(sFolder =>
                 {
-                    oKey.SetValue("Language", "de");
-                }
+                    Program.bUseProxy = true;
+                    Program.sAddress = "127.0.0.1";
+                    Program.nPort = 8118;
+                    Program.nMaxActiveDownload = 3;
+                    Program.sQuality = "HD 720";
+                    Program.nMaxHistoryCount = 25;
+                    Program.ShowDownloadComplete = false;
+                    Assert.True(Program.SaveSettings());
 
-                Program.sLocation = "elsewhere";
-                Program.bUseProxy = false;
-                Program.sAddress = string.Empty;
-                Program.nPort = 0;
-                Program.nMaxActiveDownload = 5;
-                Program.sQuality = "Best Available";
-                Program.nMaxHistoryCount = 100;
-                Program.ShowDownloadComplete = true;
-                Program.sLanguageCode = "en";
+                    // The language menu writes its choice itself (frmMain.SaveLanguagueSettings).
+                    using (RegistryKey oKey = Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey(Program.sRegistrySubLocation))
+                    {
+                        oKey.SetValue("Language", "de");
+                    }
 
-                Program.ReadSettings();
+                    Program.sLocation = "elsewhere";
+                    Program.bUseProxy = false;
+                    Program.sAddress = string.Empty;
+                    Program.nPort = 0;
+                    Program.nMaxActiveDownload = 5;
+                    Program.sQuality = "Best Available";
+                    Program.nMaxHistoryCount = 100;
+                    Program.ShowDownloadComplete = true;
+                    Program.sLanguageCode = "en";
 
-                Assert.Equal(sFolder, Program.sLocation);
-                Assert.True(Directory.Exists(sFolder));
-                Assert.True(Program.bUseProxy);
-                Assert.Equal("127.0.0.1", Program.sAddress);
-                Assert.Equal(8118, Program.nPort);
-                Assert.Equal(3, Program.nMaxActiveDownload);
-                Assert.Equal("HD 720", Program.sQuality);
-                Assert.Equal(25, Program.nMaxHistoryCount);
-                Assert.False(Program.ShowDownloadComplete);
-                Assert.Equal("de", Program.sLanguageCode);
+                    Program.ReadSettings();
+
+                    Assert.Equal(sFolder, Program.sLocation);
+                    Assert.True(Program.bUseProxy);
+                    Assert.Equal("127.0.0.1", Program.sAddress);
+                    Assert.Equal(8118, Program.nPort);
+                    Assert.Equal(3, Program.nMaxActiveDownload);
+                    Assert.Equal("HD 720", Program.sQuality);
+                    Assert.Equal(25, Program.nMaxHistoryCount);
+                    Assert.False(Program.ShowDownloadComplete);
+                    Assert.Equal("de", Program.sLanguageCode);
+                });
             }
             finally
             {
-                Registry.CurrentUser.DeleteSubKeyTree(Program.sRegistryLocation, false);
-                Program.sRegistrySubLocation = sOldSub;
-                Program.sLocation = sOldLocation;
-                Program.sQuality = sOldQuality;
-                Program.sLanguageCode = sOldLanguage;
                 Program.bUseProxy = bOldProxy;
                 Program.ShowDownloadComplete = bOldShow;
                 Program.sAddress = sOldAddress;
+                Program.sQuality = sOldQuality;
+                Program.sLanguageCode = sOldLanguage;
                 Program.nPort = nOldPort;
                 Program.nMaxActiveDownload = nOldMax;
                 Program.nMaxHistoryCount = nOldHistory;
-                if (Directory.Exists(sFolder))
-                {
-                    Directory.Delete(sFolder, true);
-                }
             }
         }
 

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Resources;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -162,7 +161,7 @@ namespace VideoGrabber.Tests
         [Fact]
         public void TrialDaysComeFromTheStoredFirstRunDate()
         {
-            RunInTestRegistry(() =>
+            UiTest.InTestRegistry(sFolder =>
             {
                 string[] sFirstRuns = { null, DateTime.Today.AddDays(-10).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
                     DateTime.Today.AddDays(-40).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
@@ -202,11 +201,10 @@ namespace VideoGrabber.Tests
         private static void RunWithRegisterForm(string sServerUrl, Action<frmMain, frmRegister> oTest)
         {
             string sOldUrl = Program.sLicenceServerUrl;
-            frmMain oOldMain = Program.oFrmMain;
             Program.sLicenceServerUrl = sServerUrl;
             try
             {
-                RunInTestRegistry(() =>
+                UiTest.InTestRegistry(sFolder =>
                 {
                     // frmMain fills this shared list in its constructor; it holds one form's entries.
                     Program.oScheduleTypeDict.Clear();
@@ -220,55 +218,17 @@ namespace VideoGrabber.Tests
             finally
             {
                 Program.sLicenceServerUrl = sOldUrl;
-                Program.oFrmMain = oOldMain;
             }
         }
 
         /// <summary>
-        /// Runs the test with the program's registry key moved to a key of its own, unregistered.
-        /// </summary>
-        private static void RunInTestRegistry(Action oTest)
-        {
-            string sOldSub = Program.sRegistrySubLocation;
-            Program.sRegistrySubLocation = "VideoGrabberTests" + Guid.NewGuid().ToString("N");
-            Program.bRegistered = false;
-            try
-            {
-                oTest();
-            }
-            finally
-            {
-                Registry.CurrentUser.DeleteSubKeyTree(Program.sRegistryLocation, false);
-                Program.sRegistrySubLocation = sOldSub;
-                Program.bRegistered = false;
-            }
-        }
-
-        /// <summary>
-        /// Types the key into frmRegister and clicks Register Now, closing (and returning the texts
-        /// of) the message boxes it shows. Mono's message box keeps its text in msgbox_text.
+        /// Types the key into frmRegister and clicks Register Now; returns the texts of the message
+        /// boxes it shows.
         /// </summary>
         private static List<string> ClickRegisterNow(frmRegister oRegister, string sKey)
         {
-            ((TextBox)typeof(frmRegister).GetField("txtKey", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(oRegister)).Text = sKey;
-            List<string> lstShown = new List<string>();
-            using (System.Windows.Forms.Timer oTimer = new System.Windows.Forms.Timer())
-            {
-                oTimer.Interval = 100;
-                oTimer.Tick += (s, e) =>
-                {
-                    Form oBox = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
-                    if (oBox != null)
-                    {
-                        lstShown.Add((string)oBox.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(oBox));
-                        oBox.Close();
-                    }
-                };
-                oTimer.Start();
-                typeof(frmRegister).GetMethod("btnRegisterNow_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(oRegister, new object[] { oRegister, EventArgs.Empty });
-                oTimer.Stop();
-            }
-            return lstShown;
+            UiTest.Field<TextBox>(oRegister, "txtKey").Text = sKey;
+            return UiTest.AnswerMessageBoxes(() => UiTest.Call(oRegister, "btnRegisterNow_Click", oRegister, EventArgs.Empty));
         }
 
         private static string Text(string sName)
