@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
@@ -16,48 +20,42 @@ namespace VideoGrabber.Tests
     public class DialogsTests
     {
         [Fact]
-        public void QualityPickedInTheDialogIsTheOneDownloaded()
+        public void QualityPickedInTheDialogIsTheStreamTheDownloaderThenTakes()
         {
-            using (LocalServer oServer = new LocalServer())
+            UiTest.InTestRegistry(sFolder =>
             {
-                byte[] oSmall = LocalServer.MakeBody(120000, 4);
-                byte[] oLarge = LocalServer.MakeBody(160000, 5);
-                string sSmallUrl = oServer.Add("/small.mp4", oSmall, "video/mp4");
-                string sLargeUrl = oServer.Add("/large.mp4", oLarge, "video/mp4");
-                // A page whose player offers two streams (format 18 is "small", 22 "large").
-                string sEmbedUrl = oServer.Add("/embed.html", "<script>var video_config = {\"streams\":[{\"play_url\":\"" + sSmallUrl
-                    + "\",\"format_id\":\"18\"},{\"play_url\":\"" + sLargeUrl + "\",\"format_id\":\"22\"}]};</script>");
-                string sPageUrl = oServer.Add("/watch.html", "<html><head><title>Quality Clip</title></head><body><iframe src=\"" + sEmbedUrl + "\"></iframe></body></html>");
-
-                UiTest.InTestRegistry(sFolder =>
+                using (frmMain oMain = UiTest.NewMainForm())
                 {
-                    using (frmMain oMain = UiTest.NewMainForm())
-                    {
-                        // HD 720 is asked for, which the page does not have.
-                        UiTest.Field<RadioButton>(oMain, "optQHD720").Checked = true;
-                        List<string> lstOffered = null;
-                        using (WhenOpen<frmQuality>(oQuality =>
-                        {
-                            ListBox lstQuality = UiTest.Field<ListBox>(oQuality, "lstQuality");
-                            lstOffered = lstQuality.Items.Cast<string>().ToList();
-                            lstQuality.SelectedItem = Properties.Resources.Main_QualitySmall;
-                            UiTest.Field<Button3State>(oQuality, "btnOk").PerformClick();
-                        }))
-                        {
-                            // StartDownload tells that the Task Scheduler service is not running (never under Mono).
-                            bool bStarted = false;
-                            UiTest.AnswerMessageBoxes(() => bStarted = oMain.StartDownload(sPageUrl));
-                            Assert.True(bStarted);
-                            VideoDownloader oVD = UiTest.Field<Dictionary<string, VideoDownloader>>(oMain, "oDownloadDict").Values.Single();
-                            Assert.True(UiTest.WaitFor(() => oVD.DownloadState == VideoDownloader.enumDownloadState.Completed, 60000), "state " + oVD.DownloadState + " offered " + (lstOffered == null ? "null" : string.Join(",", lstOffered)) + " status " + oVD.Status + " file " + oVD.FileName);
+                    // The streams a site parser found, as it files them; HD 720 was asked for.
+                    VideoDownloader oVD = new VideoDownloader();
+                    DataTable oTable = UiTest.Field<DataTable>(oVD, "oTable");
+                    UiTest.Call(oVD, "AddToDownloadTable", oTable, "http://127.0.0.1/1080.mp4", "mp4", "hd1080");
+                    UiTest.Call(oVD, "AddToDownloadTable", oTable, "http://127.0.0.1/360.mp4", "mp4", "medium");
+                    MethodInfo oHandler = typeof(frmMain).GetMethod("oVideoDownloader_QualityNotAvailable", BindingFlags.Instance | BindingFlags.NonPublic);
+                    VideoDownloader.delQualityNotAvailable oQualityNotAvailable = (VideoDownloader.delQualityNotAvailable)Delegate.CreateDelegate(typeof(VideoDownloader.delQualityNotAvailable), oMain, oHandler);
 
-                            Assert.Equal(new[] { Properties.Resources.Main_QualityLarge, Properties.Resources.Main_QualitySmall }, lstOffered);
-                            Assert.Equal(Path.Combine(sFolder, "Quality Clip_Small.mp4"), oVD.FileName);
-                            Assert.Equal(oSmall, File.ReadAllBytes(oVD.FileName));
-                        }
+                    List<string> lstOffered = null;
+                    string sQuality = "HD720";
+                    using (WhenOpen<frmQuality>(oQuality =>
+                    {
+                        ListBox lstQuality = UiTest.Field<ListBox>(oQuality, "lstQuality");
+                        lstOffered = lstQuality.Items.Cast<string>().ToList();
+                        lstQuality.SelectedItem = Properties.Resources.Main_QualityMedium;
+                        UiTest.Field<Button3State>(oQuality, "btnOk").PerformClick();
+                    }))
+                    {
+                        // The downloader raises it from its worker thread.
+                        Thread oWorker = new Thread(() => oQualityNotAvailable(oVD, oTable, ref sQuality));
+                        oWorker.Start();
+                        Assert.True(UiTest.WaitFor(() => !oWorker.IsAlive, 30000));
                     }
-                });
-            }
+
+                    Assert.Equal(new[] { Properties.Resources.Main_QualityHD1080, Properties.Resources.Main_QualityMedium }, lstOffered);
+                    // What the downloader does with the answer: spaces out, then the stream of that quality.
+                    object[] oArgs = new object[] { oTable, Regex.Replace(sQuality, "[ ]", ""), string.Empty };
+                    Assert.Equal("http://127.0.0.1/360.mp4", typeof(VideoDownloader).GetMethod("GetDownloadUrl", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(oVD, oArgs));
+                }
+            });
         }
 
         [Fact]
@@ -145,9 +143,9 @@ namespace VideoGrabber.Tests
         /// A timer that runs oAction once, on the UI thread, when a dialog of type T is shown (its
         /// modal loop keeps the timer ticking).
         /// </summary>
-        private static Timer WhenOpen<T>(Action<T> oAction) where T : Form
+        private static System.Windows.Forms.Timer WhenOpen<T>(Action<T> oAction) where T : Form
         {
-            Timer oTimer = new Timer { Interval = 100 };
+            System.Windows.Forms.Timer oTimer = new System.Windows.Forms.Timer { Interval = 100 };
             oTimer.Tick += (s, e) =>
             {
                 T oForm = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Resources;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -50,6 +49,8 @@ namespace VideoGrabber.Tests
             oInfo.UseShellExecute = false;
             oInfo.RedirectStandardOutput = true;
             oProcess = Process.Start(oInfo);
+            // Also stopped if the test host ends without disposing the fixture.
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Dispose();
             oProcess.OutputDataReceived += (s, e) =>
             {
                 if (e.Data != null)
@@ -113,7 +114,6 @@ namespace VideoGrabber.Tests
     public class RegistrationTests : IClassFixture<LicenceServerFixture>
     {
         private const string sWellFormedKey = "VG7K2-M4P9Q-X3T8R-W6Y1Z-B5N2C-H8J4L-D";
-        private static readonly ResourceManager oResources = new ResourceManager("VideoGrabber.Properties.Resources", typeof(Program).Assembly);
         private readonly LicenceServerFixture oServer;
 
         public RegistrationTests(LicenceServerFixture oServer)
@@ -132,7 +132,7 @@ namespace VideoGrabber.Tests
                 List<string> lstShown = ClickRegisterNow(oRegister, sWellFormedKey);
 
                 Assert.Equal(nRequests + 1, oServer.RequestCount);
-                Assert.Equal(new[] { Text("Register_EnterKeyProper") }, lstShown);
+                Assert.Equal(new[] { Properties.Resources.Register_EnterKeyProper }, lstShown);
                 AssertStillUnregistered(oMain);
                 Assert.Equal(nDays, Program.nDaysRemaining);
             });
@@ -145,7 +145,7 @@ namespace VideoGrabber.Tests
             {
                 int nRequests = oServer.RequestCount;
                 List<string> lstShown = ClickRegisterNow(oRegister, "VG7K2-M4P9Q");
-                Assert.Equal(new[] { Text("Register_EnterKeyProper") }, lstShown);
+                Assert.Equal(new[] { Properties.Resources.Register_EnterKeyProper }, lstShown);
                 Assert.Equal(nRequests, oServer.RequestCount);
                 Assert.False(Program.bRegistered);
             });
@@ -153,7 +153,7 @@ namespace VideoGrabber.Tests
             RunWithRegisterForm("http://127.0.0.1:" + FreePort() + "/", (oMain, oRegister) =>
             {
                 List<string> lstShown = ClickRegisterNow(oRegister, sWellFormedKey);
-                Assert.Equal(new[] { Text("Main_UnKnownError") }, lstShown);
+                Assert.Equal(new[] { Properties.Resources.Main_UnKnownError }, lstShown);
                 AssertStillUnregistered(oMain);
             });
         }
@@ -191,7 +191,7 @@ namespace VideoGrabber.Tests
         private static void AssertStillUnregistered(frmMain oMain)
         {
             Assert.False(Program.bRegistered);
-            Assert.Contains("(" + Text("Main_UnRegistered") + ")", oMain.Text);
+            Assert.Contains("(" + Properties.Resources.Main_UnRegistered + ")", oMain.Text);
             using (RegistryKey oKey = Registry.CurrentUser.OpenSubKey(Program.sRegistryLocation))
             {
                 Assert.True(oKey == null || (oKey.GetValue("RegistrationKey") == null && Convert.ToInt32(oKey.GetValue("RegistrationStatus", 0)) == 0));
@@ -229,11 +229,6 @@ namespace VideoGrabber.Tests
         {
             UiTest.Field<TextBox>(oRegister, "txtKey").Text = sKey;
             return UiTest.AnswerMessageBoxes(() => UiTest.Call(oRegister, "btnRegisterNow_Click", oRegister, EventArgs.Empty));
-        }
-
-        private static string Text(string sName)
-        {
-            return oResources.GetString(sName);
         }
 
         internal static int FreePort()

@@ -6,6 +6,10 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using Xunit;
+
+// The window tests share Program's settings and one message loop, so the classes run one by one.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace VideoGrabber.Tests
 {
