@@ -28,8 +28,10 @@ namespace VideoGrabber
         {
             try
             {
+                // A pending or scheduled download is only kept, to start later.
                 if (m_DownloadState != enumDownloadState.Downloading)
                 {
+                    SaveDetail();
                     return;
                 }
                 m_Pause = m_Cancel = m_Stop = false;

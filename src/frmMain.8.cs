@@ -260,6 +260,7 @@ namespace VideoGrabber
                 }
 
                 bool bIsAnyDataSelected = false;
+                List<string> lstCleanSchedule = new List<string>();
                 for (int i = gvDownloadList.RowCount - 1; i >= 0; i--)
                 {
                     if (gvDownloadList.Rows[i].Cells[0].EditedFormattedValue == null || !Convert.ToBoolean(gvDownloadList.Rows[i].Cells[0].EditedFormattedValue))
@@ -282,6 +283,16 @@ namespace VideoGrabber
                         oVD.Remove();
                         oDownloadDict.Remove(sId);
                         Program.nHistoryCount++;
+                        // A schedule left without downloads is removed with its task.
+                        if (!string.IsNullOrEmpty(oVD.ScheduleId) && oScheduleWiseDownloads.ContainsKey(oVD.ScheduleId))
+                        {
+                            oScheduleWiseDownloads[oVD.ScheduleId].Remove(oVD);
+                            if (oScheduleWiseDownloads[oVD.ScheduleId].Count == 0)
+                            {
+                                oScheduleWiseDownloads.Remove(oVD.ScheduleId);
+                                lstCleanSchedule.Add(oVD.ScheduleId);
+                            }
+                        }
                     }
                     gvDownloadList.Rows.RemoveAt(i);
                 }
@@ -291,6 +302,7 @@ namespace VideoGrabber
                     MessageBox.Show(Properties.Resources.Main_SelectVideo, Program.sApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return;
                 }
+                CleanVideoSchedule(lstCleanSchedule);
                 lblVideoHistoryCount.Text = String.Format(VideoGrabber.Properties.Resources.Main_VideoHistory, Program.nHistoryCount);
                 UpdateDownloadCount();
                 EnableActionButtons();

@@ -45,7 +45,7 @@ namespace VideoGrabber.Tests
                     }))
                     {
                         // The downloader raises it from its worker thread.
-                        Thread oWorker = new Thread(() => oQualityNotAvailable(oVD, oTable, ref sQuality));
+                        Thread oWorker = new Thread(() => oQualityNotAvailable(oVD, oTable, ref sQuality)) { IsBackground = true };
                         oWorker.Start();
                         Assert.True(UiTest.WaitFor(() => !oWorker.IsAlive, 30000));
                     }

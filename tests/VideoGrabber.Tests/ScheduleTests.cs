@@ -81,10 +81,12 @@ namespace VideoGrabber.Tests
                         Assert.Equal(oBody, File.ReadAllBytes(oVD.FileName));
                         Assert.Equal(oBody, File.ReadAllBytes(oVD2.FileName));
 
-                        // The schedule's downloads are removed (as btnRemove_Click removes each one): the
-                        // next start drops the schedule and its task.
-                        oVD.Remove();
-                        oVD2.Remove();
+                        // The schedule's downloads are removed: the next start drops the schedule and its task.
+                        foreach (DataGridViewRow oRow in UiTest.Field<DataGridView>(oForm, "gvDownloadList").Rows)
+                        {
+                            oRow.Cells[0].Value = true;
+                        }
+                        UiTest.Call(oForm, "btnRemove_Click", oForm, EventArgs.Empty);
                         oRestarted = UiTest.NewMainForm();
                         Assert.False(TaskRunner.IsRegistered(sTaskName));
                         Assert.False(ScheduleInRegistry(sScheduleId));
