@@ -260,12 +260,10 @@ namespace VideoGrabber
 		{
 			try
 			{
-				LPPOINT oPoint;
-				GetCursorPos(out oPoint);
-				IntPtr hWndFormUnderMouse = WindowFromPoint(oPoint);
-				// Only the form's own handle is compared, so the cursor over a child control with
-				// its own window does not count as hovering.
-				if (this.Handle == hWndFormUnderMouse)
+				Point oPoint = PointToClient(Cursor.Position);
+				// Only the form itself counts, so the cursor over a child control does not count
+				// as hovering.
+				if (ClientRectangle.Contains(oPoint) && GetChildAtPoint(oPoint) == null)
 				{
 					// Hovering reverses the slide-out. When tmrLoad reaches the top again it
 					// restarts tmrAutoClose with the count at zero, so the full wait begins anew.
