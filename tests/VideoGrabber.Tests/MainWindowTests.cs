@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
 
 namespace VideoGrabber.Tests
@@ -13,6 +15,20 @@ namespace VideoGrabber.Tests
             DataGridView gvDownloadList = UiTest.Field<DataGridView>(oMain, "gvDownloadList");
             string sId = Convert.ToString(gvDownloadList.Rows[nRow].Cells["Id"].Value);
             return UiTest.Field<System.Collections.Generic.Dictionary<string, VideoDownloader>>(oMain, "oDownloadDict")[sId];
+        }
+
+        private static VideoDownloader Saved(string sId)
+        {
+            VideoDownloader oVD = new VideoDownloader();
+            using (RegistryKey oKey = Registry.CurrentUser.OpenSubKey(Program.sRegistryLocation + "\\DownloadList"))
+            {
+                byte[] oData = oKey == null ? null : (byte[])oKey.GetValue(sId);
+                if (oData != null)
+                {
+                    oVD.LoadDetail(Encoding.Unicode.GetString(oData));
+                }
+            }
+            return oVD;
         }
 
         [Fact]
@@ -34,7 +50,8 @@ namespace VideoGrabber.Tests
                         UiTest.AnswerMessageBoxes(() => UiTest.Field<Button3State>(oMain, "btnDownload").PerformClick());
 
                         Assert.Equal(2, gvDownloadList.RowCount);
-                        Assert.True(UiTest.WaitFor(() => Enumerable.Range(0, 2).All(i => Downloader(oMain, i).DownloadState == VideoDownloader.enumDownloadState.Completed)));
+                        // Each download is saved right after its Complete event.
+                        Assert.True(UiTest.WaitFor(() => Enumerable.Range(0, 2).All(i => Saved(Downloader(oMain, i).Id).DownloadState == VideoDownloader.enumDownloadState.Completed)));
                         byte[][] oFiles = Directory.GetFiles(sFolder).Select(File.ReadAllBytes).ToArray();
                         Assert.Equal(2, oFiles.Length);
                         Assert.Contains(oFiles, b => b.SequenceEqual(oFirst));
