@@ -638,14 +638,7 @@ namespace VideoGrabber
             }
             else
             {
-                CreateVideoDownloadHelper(false);
-                m_HelperDownloading = true;
-                string downloadLocation = m_Location;
-                // The helper expects a location ending in the path separator.
-                if (!downloadLocation.EndsWith(Path.DirectorySeparatorChar.ToString()))
-                    downloadLocation += Path.DirectorySeparatorChar;
-                oVideoDownloadHelper.DownloadLocation = downloadLocation;
-                oVideoDownloadHelper.DownloadVideo(m_Videourl, Program.sHelperPath);
+                StartHelperDownload(m_Videourl, false);
             }
         }
 

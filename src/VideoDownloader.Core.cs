@@ -646,6 +646,55 @@ namespace VideoGrabber
 
         #region Transfer
         /// <summary>
+        /// Ends a run that a pause, stop or cancel cut short: Paused when it was paused, else
+        /// Stopped; the form is told and the state saved.
+        /// </summary>
+        private void EndStoppedRun(bool bPaused)
+        {
+            m_DownloadState = bPaused ? enumDownloadState.Paused : enumDownloadState.Stopped;
+            CancelledHandler(this, new EventArgs());
+            SaveDetail();
+        }
+
+        /// <summary>
+        /// Ends a run whose file is whole: full progress, Completed, then the form is told and
+        /// the state saved.
+        /// </summary>
+        private void EndCompletedRun()
+        {
+            m_Progress = 100;
+            ProgressChangedHandler(this, new ProgressChangedEventArgs(m_Progress, m_FileSize, m_ReceiveSize));
+            m_DownloadState = enumDownloadState.Completed;
+            CompleteHandler(this, new EventArgs());
+            SaveDetail();
+        }
+
+        /// <summary>
+        /// Ends a run that failed: the error goes to the form, which may grant a retry
+        /// (bRetryCountLeft), and the state is saved.
+        /// </summary>
+        private void ReportRunError(Exception oError)
+        {
+            m_DownloadState = enumDownloadState.ErrorOccured;
+            m_ErrorMessage = oError.Message;
+            bErrorFromDoWork = true;
+            DownloadErrorHandler(this, oError);
+            SaveDetail();
+        }
+
+        /// <summary>
+        /// After a failed run: once the retries are used up (or the site is not supported) and
+        /// the form granted no further one, the collected tables are dropped.
+        /// </summary>
+        private void CleanUpWhenNoRetryLeft()
+        {
+            if ((RetryCountForError > MaxRetryCountForError || bNotSupported) && !bRetryCountLeft)
+            {
+                CleanUp();
+            }
+        }
+
+        /// <summary>
         /// Worker that Start(url, path, startPoint) runs: items are URL, file path and start
         /// offset. A start offset above 0 asks the server for the rest with a Range request and
         /// appends to the file; a server that sends the whole file again overwrites it.
@@ -751,16 +800,7 @@ namespace VideoGrabber
 
                 if (m_Stop)
                 {
-                    if (m_Pause)
-                    {
-                        m_DownloadState = enumDownloadState.Paused;
-                    }
-                    else
-                    {
-                        m_DownloadState = enumDownloadState.Stopped;
-                    }
-                    CancelledHandler(this, new EventArgs());
-                    SaveDetail();
+                    EndStoppedRun(m_Pause);
                 }
                 else
                 {
@@ -771,11 +811,7 @@ namespace VideoGrabber
                         throw new Exception(GetCultureSpecificResourceString("Main_UnKnownError"));
                     }
                     m_FileSize = m_ReceiveSize;
-                    m_Progress = 100;
-                    ProgressChangedHandler(this, new ProgressChangedEventArgs(m_Progress, m_FileSize, m_ReceiveSize));
-                    m_DownloadState = enumDownloadState.Completed;
-                    CompleteHandler(this, new EventArgs());
-                    SaveDetail();
+                    EndCompletedRun();
                 }
                 CleanUp();
             }
@@ -787,17 +823,9 @@ namespace VideoGrabber
                     oFileStream.Close();
                     oFileStream = null;
                 }
-                m_DownloadState = enumDownloadState.ErrorOccured;
-                m_ErrorMessage = ex.Message;
-                bErrorFromDoWork = true;
-                DownloadErrorHandler(this, ex);
-                SaveDetail();
+                ReportRunError(ex);
                 bRetry = true;
-                if (RetryCountForError > MaxRetryCountForError || bNotSupported)
-                {
-                    if (!bRetryCountLeft)
-                        CleanUp();
-                }
+                CleanUpWhenNoRetryLeft();
             }
             finally
             {
@@ -904,12 +932,7 @@ namespace VideoGrabber
                 {
                     if (m_Stop)
                     {
-                        if (m_Pause)
-                            m_DownloadState = enumDownloadState.Paused;
-                        else
-                            m_DownloadState = enumDownloadState.Stopped;
-                        CancelledHandler(this, new EventArgs());
-                        SaveDetail();
+                        EndStoppedRun(m_Pause);
                     }
                     else
                     {
@@ -936,11 +959,7 @@ namespace VideoGrabber
                     bErrorFromDoWork = true;
                     DownloadErrorHandler(this, oErrorInfo);
                     bRetry = true;
-                    if (RetryCountForError > MaxRetryCountForError || bNotSupported)
-                    {
-                        if (!bRetryCountLeft)
-                            CleanUp();
-                    }
+                    CleanUpWhenNoRetryLeft();
                 }
             }
             catch (Exception ex)
@@ -955,11 +974,7 @@ namespace VideoGrabber
                 bErrorFromDoWork = true;
                 DownloadErrorHandler(this, ex);
                 bRetry = true;
-                if (RetryCountForError > MaxRetryCountForError || bNotSupported)
-                {
-                    if (!bRetryCountLeft)
-                        CleanUp();
-                }
+                CleanUpWhenNoRetryLeft();
             }
             RetryDownload(bRetry);
         }

@@ -21,13 +21,7 @@ namespace VideoGrabber
         {
             try
             {
-                CreateVideoDownloadHelper(true);
-                m_HelperDownloading = true;
-                string sDownloadLocation = m_Location;
-                if (!sDownloadLocation.EndsWith(Path.DirectorySeparatorChar.ToString()))
-                    sDownloadLocation += Path.DirectorySeparatorChar;
-                oVideoDownloadHelper.DownloadLocation = sDownloadLocation;
-                oVideoDownloadHelper.DownloadVideo(sUrl, Program.sHelperPath);
+                StartHelperDownload(sUrl, true);
             }
             catch (Exception ex)
             {
@@ -36,6 +30,21 @@ namespace VideoGrabber
                 DownloadErrorHandler(this, ex);
                 SaveDetail();
             }
+        }
+
+        /// <summary>
+        /// Starts a helper run for sUrl into the download location; the helper expects that
+        /// location to end in the path separator.
+        /// </summary>
+        private void StartHelperDownload(string sUrl, bool bIsYTVideo)
+        {
+            CreateVideoDownloadHelper(bIsYTVideo);
+            m_HelperDownloading = true;
+            string sDownloadLocation = m_Location;
+            if (!sDownloadLocation.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                sDownloadLocation += Path.DirectorySeparatorChar;
+            oVideoDownloadHelper.DownloadLocation = sDownloadLocation;
+            oVideoDownloadHelper.DownloadVideo(sUrl, Program.sHelperPath);
         }
 
         /// <summary>
@@ -150,12 +159,7 @@ namespace VideoGrabber
                 else
                 {
                     m_HelperRunEnded = true;
-                    if (oHelper.VideoPaused)
-                        m_DownloadState = enumDownloadState.Paused;
-                    else
-                        m_DownloadState = enumDownloadState.Stopped;
-                    CancelledHandler(this, new EventArgs());
-                    SaveDetail();
+                    EndStoppedRun(oHelper.VideoPaused);
                 }
             }
             catch (Exception ex)
@@ -180,11 +184,7 @@ namespace VideoGrabber
                     m_FileSize = new FileInfo(m_FileName).Length;
                 }
                 m_ReceiveSize = m_FileSize;
-                m_Progress = 100;
-                ProgressChangedHandler(this, new ProgressChangedEventArgs(100, m_FileSize, m_ReceiveSize));
-                m_DownloadState = enumDownloadState.Completed;
-                CompleteHandler(this, new EventArgs());
-                SaveDetail();
+                EndCompletedRun();
             }
             catch (Exception ex)
             {
@@ -342,12 +342,7 @@ namespace VideoGrabber
                     m_Stop = true;
                 if (m_Stop)
                 {
-                    if (m_Pause)
-                        m_DownloadState = enumDownloadState.Paused;
-                    else
-                        m_DownloadState = enumDownloadState.Stopped;
-                    CancelledHandler(this, new EventArgs());
-                    SaveDetail();
+                    EndStoppedRun(m_Pause);
                 }
                 else
                 {
@@ -371,22 +366,14 @@ namespace VideoGrabber
                     }
                     lstThreadStateInfo = new List<ThreadStateInfo>();
                     m_FileSize = m_ReceiveSize;
-                    m_Progress = 100;
-                    ProgressChangedHandler(this, new ProgressChangedEventArgs(m_Progress, m_FileSize, m_ReceiveSize));
-                    m_DownloadState = enumDownloadState.Completed;
-                    CompleteHandler(this, new EventArgs());
-                    SaveDetail();
+                    EndCompletedRun();
                 }
                 CleanUp();
             }
             catch (Exception ex)
             {
                 oErrorLog.Write("DoWorkYoutubeWithThread", ex.Message);
-                m_DownloadState = enumDownloadState.ErrorOccured;
-                m_ErrorMessage = ex.Message;
-                bErrorFromDoWork = true;
-                DownloadErrorHandler(this, ex);
-                SaveDetail();
+                ReportRunError(ex);
                 bRetry = true;
             }
             RetryDownload(bRetry);
