@@ -181,26 +181,47 @@ namespace VideoGrabber
         }
 
         /// <summary>
+        /// The indexes of the checked rows, in grid order. With an empty list, or no row
+        /// checked, the user is told so and null comes back.
+        /// </summary>
+        private List<int> GetCheckedRowsOrTell()
+        {
+            if (gvDownloadList.Rows.Count == 0)
+            {
+                MessageBox.Show(Properties.Resources.Main_DownloadListEmpty, Program.sApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return null;
+            }
+            List<int> lstRows = new List<int>();
+            for (int i = 0; i < gvDownloadList.RowCount; i++)
+            {
+                // EditedFormattedValue includes a tick still in edit mode.
+                if (Convert.ToBoolean(gvDownloadList.Rows[i].Cells[0].EditedFormattedValue))
+                {
+                    lstRows.Add(i);
+                }
+            }
+            if (lstRows.Count == 0)
+            {
+                MessageBox.Show(Properties.Resources.Main_SelectVideo, Program.sApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return null;
+            }
+            return lstRows;
+        }
+
+        /// <summary>
         /// Pauses the checked downloads that are running and starts or resumes the others.
         /// </summary>
         private void btnResume_Click(object sender, EventArgs e)
         {
             try
             {
-                if (gvDownloadList.Rows.Count == 0)
+                List<int> lstRows = GetCheckedRowsOrTell();
+                if (lstRows == null)
                 {
-                    MessageBox.Show(Properties.Resources.Main_DownloadListEmpty, Program.sApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return;
                 }
-
-                bool bIsAnyDataSelected = false;
-                for (int i = 0; i < gvDownloadList.RowCount; i++)
+                foreach (int i in lstRows)
                 {
-                    if (gvDownloadList.Rows[i].Cells[0].EditedFormattedValue == null || !Convert.ToBoolean(gvDownloadList.Rows[i].Cells[0].EditedFormattedValue))
-                    {
-                        continue;
-                    }
-                    bIsAnyDataSelected = true;
                     string sId = gvDownloadList.Rows[i].Cells["Id"].Value.ToString();
                     if (bPauseResumeDisabled || !oDownloadDict.ContainsKey(sId))
                     {
@@ -232,12 +253,6 @@ namespace VideoGrabber
                         }
                     }
                 }
-
-                if (!bIsAnyDataSelected)
-                {
-                    MessageBox.Show(Properties.Resources.Main_SelectVideo, Program.sApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Information);
-                    return;
-                }
                 EnableActionButtons();
             }
             catch (Exception ex)
@@ -253,21 +268,16 @@ namespace VideoGrabber
         {
             try
             {
-                if (gvDownloadList.Rows.Count == 0)
+                List<int> lstRows = GetCheckedRowsOrTell();
+                if (lstRows == null)
                 {
-                    MessageBox.Show(Properties.Resources.Main_DownloadListEmpty, Program.sApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return;
                 }
-
-                bool bIsAnyDataSelected = false;
                 List<string> lstCleanSchedule = new List<string>();
-                for (int i = gvDownloadList.RowCount - 1; i >= 0; i--)
+                // From the last row, so removing a row leaves the indexes still to come unchanged.
+                lstRows.Reverse();
+                foreach (int i in lstRows)
                 {
-                    if (gvDownloadList.Rows[i].Cells[0].EditedFormattedValue == null || !Convert.ToBoolean(gvDownloadList.Rows[i].Cells[0].EditedFormattedValue))
-                    {
-                        continue;
-                    }
-                    bIsAnyDataSelected = true;
                     string sId = gvDownloadList.Rows[i].Cells["Id"].Value.ToString();
                     if (oDownloadDict.ContainsKey(sId))
                     {
@@ -295,12 +305,6 @@ namespace VideoGrabber
                         }
                     }
                     gvDownloadList.Rows.RemoveAt(i);
-                }
-
-                if (!bIsAnyDataSelected)
-                {
-                    MessageBox.Show(Properties.Resources.Main_SelectVideo, Program.sApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Information);
-                    return;
                 }
                 CleanVideoSchedule(lstCleanSchedule);
                 lblVideoHistoryCount.Text = String.Format(VideoGrabber.Properties.Resources.Main_VideoHistory, Program.nHistoryCount);
@@ -488,15 +492,8 @@ namespace VideoGrabber
 
         private void mnuSettingsSeperator1_Paint(object sender, PaintEventArgs e)
         {
-            try
-            {
-                Pen oPen = new Pen(new SolidBrush(Color.FromArgb(157, 157, 157)));
-                e.Graphics.DrawLine(oPen, 0, 0, ((ToolStripItem)sender).Width, 0);
-            }
-            catch (Exception ex)
-            {
-                oErrorLog.Write("mnuSettingsSeperator1_Paint", ex.Message);
-            }
+            // The separators share one menu, so they are as wide as mnusettingseperator3.
+            mnusettingseperator3_Paint(sender, e);
         }
         #endregion
 

@@ -18,23 +18,10 @@ namespace VideoGrabber
         {
             try
             {
-                frmModalBackground oFrmModalBackground = new frmModalBackground();
-                oFrmModalBackground.Show(this);
-                oFrmModalBackground.BringToFront();
-
-                frmSettings oFrmSettings = new frmSettings();
-                DialogResult oResult = oFrmSettings.ShowDialog(this);
-                oFrmSettings.Dispose();
-
-                oFrmModalBackground.Hide();
-                oFrmModalBackground.Dispose();
-
-                if (oResult == DialogResult.OK)
+                if (ShowOverBackground(new frmSettings()) == DialogResult.OK)
                 {
                     SetRegistrationState();
                 }
-                Activate();
-                BringToFront();
             }
             catch (Exception ex)
             {
@@ -46,18 +33,7 @@ namespace VideoGrabber
         {
             try
             {
-                frmModalBackground oFrmModalBackground = new frmModalBackground();
-                oFrmModalBackground.Show(this);
-                oFrmModalBackground.BringToFront();
-
-                frmHistory oFrmHistory = new frmHistory();
-                oFrmHistory.ShowDialog(this);
-                oFrmHistory.Dispose();
-
-                oFrmModalBackground.Hide();
-                oFrmModalBackground.Dispose();
-                Activate();
-                BringToFront();
+                ShowOverBackground(new frmHistory());
             }
             catch (Exception ex)
             {
@@ -83,19 +59,9 @@ namespace VideoGrabber
                     }
                 }
 
-                frmModalBackground oFrmModalBackground = new frmModalBackground();
-                oFrmModalBackground.Show(this);
-                oFrmModalBackground.BringToFront();
-
                 frmConvert oFrmConvert = new frmConvert();
                 oFrmConvert.oGetResolutions = GetAppRes;
-                oFrmConvert.ShowDialog(this);
-                oFrmConvert.Dispose();
-
-                oFrmModalBackground.Hide();
-                oFrmModalBackground.Dispose();
-                Activate();
-                BringToFront();
+                ShowOverBackground(oFrmConvert);
             }
             catch (Exception ex)
             {
@@ -105,7 +71,14 @@ namespace VideoGrabber
 
         internal void ShowRegisterDialog()
         {
-            ShowRegisterForm(new frmRegister());
+            try
+            {
+                ShowOverBackground(new frmRegister());
+            }
+            catch (Exception ex)
+            {
+                oErrorLog.Write("ShowRegisterDialog", ex.Message);
+            }
         }
 
         /// <summary>
@@ -114,33 +87,34 @@ namespace VideoGrabber
         /// </summary>
         internal void ShowRegisterNagOther(int nState)
         {
-            ShowRegisterForm(new frmRegister(nState));
-        }
-
-        /// <summary>
-        /// frmRegister refreshes the main window itself (SetRegistrationState) when a key is
-        /// entered.
-        /// </summary>
-        private void ShowRegisterForm(frmRegister oFrmRegister)
-        {
             try
             {
-                frmModalBackground oFrmModalBackground = new frmModalBackground();
-                oFrmModalBackground.Show(this);
-                oFrmModalBackground.BringToFront();
-
-                oFrmRegister.ShowDialog(this);
-                oFrmRegister.Dispose();
-
-                oFrmModalBackground.Hide();
-                oFrmModalBackground.Dispose();
-                Activate();
-                BringToFront();
+                ShowOverBackground(new frmRegister(nState));
             }
             catch (Exception ex)
             {
-                oErrorLog.Write("ShowRegisterForm", ex.Message);
+                oErrorLog.Write("ShowRegisterNagOther", ex.Message);
             }
+        }
+
+        /// <summary>
+        /// Shows oDialog modal over a frmModalBackground, then disposes it and brings this form
+        /// back to the front. frmRegister refreshes the main window itself when a key is entered.
+        /// </summary>
+        private DialogResult ShowOverBackground(Form oDialog)
+        {
+            frmModalBackground oFrmModalBackground = new frmModalBackground();
+            oFrmModalBackground.Show(this);
+            oFrmModalBackground.BringToFront();
+
+            DialogResult oResult = oDialog.ShowDialog(this);
+            oDialog.Dispose();
+
+            oFrmModalBackground.Hide();
+            oFrmModalBackground.Dispose();
+            Activate();
+            BringToFront();
+            return oResult;
         }
     }
 }
