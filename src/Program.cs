@@ -77,11 +77,6 @@ namespace VideoGrabber
         public static string sUserEmail = string.Empty;
 
         /// <summary>
-        /// Length of the trial, counted from the first-run date kept in the registry.
-        /// </summary>
-        public const int nTrialDays = 30;
-
-        /// <summary>
         /// Address of the licence server, from the LicenceServerUrl setting in App.config.
         /// </summary>
         public static string sLicenceServerUrl = ConfigurationManager.AppSettings["LicenceServerUrl"];
@@ -129,6 +124,10 @@ namespace VideoGrabber
                 RegisterVerify(sRegistrationKey, out sMessage, true);
             }
 
+            // Downloads, and the parts of one download, run side by side up to the program's own
+            // limits, so the framework's two connections per host must not hold them back.
+            ServicePointManager.DefaultConnectionLimit = int.MaxValue;
+
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             oFrmMain = new frmMain();
@@ -138,8 +137,7 @@ namespace VideoGrabber
         #region Settings in the registry
         /// <summary>
         /// Reads the settings and the stored registration details from HKCU\Software\
-        /// sRegistrySubLocation; a value not stored keeps its default. Also keeps the trial's
-        /// first-run date there and works out nDaysRemaining and bExpired from it.
+        /// sRegistrySubLocation; a value not stored keeps its default.
         /// </summary>
         public static void ReadSettings()
         {
@@ -170,27 +168,9 @@ namespace VideoGrabber
                     sRegistrationKey = Convert.ToString(oKey.GetValue("RegistrationKey", string.Empty));
                     sUserEmail = Convert.ToString(oKey.GetValue("Email", string.Empty));
 
-                    // The trial runs from the first-run date. A date that cannot be read, or one
-                    // after today (clock set back), ends the trial rather than restarting it.
-                    string sFirstRun = Convert.ToString(oKey.GetValue("FirstRun", string.Empty));
-                    DateTime dtFirstRun;
-                    if (string.IsNullOrEmpty(sFirstRun))
-                    {
-                        dtFirstRun = DateTime.Today;
-                        oKey.SetValue("FirstRun", dtFirstRun.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
-                        nDaysRemaining = nTrialDays;
-                    }
-                    else if (DateTime.TryParseExact(sFirstRun, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out dtFirstRun) && dtFirstRun <= DateTime.Today)
-                    {
-                        nDaysRemaining = Math.Max(0, nTrialDays - (DateTime.Today - dtFirstRun).Days);
-                    }
-                    else
-                    {
-                        nDaysRemaining = 0;
-                    }
                     // Status 4 is what frmMain writes when the licence server reports the key
                     // expired.
-                    bExpired = nDaysRemaining == 0 || Convert.ToInt32(oKey.GetValue("Status", 0)) == 4;
+                    bExpired = Convert.ToInt32(oKey.GetValue("Status", 0)) == 4;
                 }
             }
             catch (Exception ex)
@@ -234,7 +214,7 @@ namespace VideoGrabber
                 oKey.SetValue("ProxyPort", nPort, RegistryValueKind.DWord);
                 oKey.SetValue("MaxActiveDownload", nMaxActiveDownload, RegistryValueKind.DWord);
                 oKey.SetValue("Quality", sQuality);
-                oKey.SetValue("Language", sLanguageCode);
+                // The language is written only by the language menu (frmMain.SaveLanguagueSettings).
                 oKey.SetValue("HelperPath", sHelperPath);
                 oKey.SetValue("FFMPEGPath", sFFMPEGPath);
                 oKey.SetValue("MaxHistoryCount", nMaxHistoryCount, RegistryValueKind.DWord);

@@ -907,6 +907,7 @@ namespace VideoGrabber
                         objform.oPlaylistUrls = playlistUrls;
                         objform.oAlternateUrlDict = alternateUrlDict;
                         objform.ShowDialog(this);
+                        objform.Dispose();
 
                         frmModal.Hide();
                         frmModal.Dispose();

@@ -946,6 +946,7 @@ namespace VideoGrabber
                     frmCredentials oFrmCredentials = new frmCredentials();
                     oFrmCredentials.VideoDownloaderobj = oVideoDownloader;
                     oFrmCredentials.ShowDialog(this);
+                    oFrmCredentials.Dispose();
 
                     oFrmModalBackground.Hide();
                     oFrmModalBackground.Dispose();

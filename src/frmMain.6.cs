@@ -341,6 +341,7 @@ namespace VideoGrabber
 
                 frmAbout frm = new frmAbout();
                 frm.ShowDialog(this);
+                frm.Dispose();
 
                 frmbg.Hide();
                 frmbg.Dispose();

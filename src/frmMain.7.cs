@@ -126,6 +126,7 @@ namespace VideoGrabber
                 // This blocks until the user closes the update notice. Only after that is the
                 // background hidden and disposed.
                 oFrmUpdated.ShowDialog(this);
+                oFrmUpdated.Dispose();
                 oFrmModalBackground.Hide();
                 oFrmModalBackground.Dispose();
                 // Activate and BringToFront return focus to the main form, because the disposed
@@ -229,13 +230,16 @@ namespace VideoGrabber
             {
                 // A null selection or a value of 0 disables the start date and time fields, and
                 // any other value enables them. A value that cannot be converted to an integer
-                // throws, so the fields keep their current state and the error is logged.
+                // throws, so the fields keep their current state and the error is logged. The
+                // schedule status shows the chosen type, date and time, or its default text.
                 if (cmbScheduleType.SelectedValue != null && Convert.ToInt32(cmbScheduleType.SelectedValue) != 0)
                 {
                     lblStartDate.Enabled = true;
                     dtStartDate.Enabled = true;
                     lblStartTime.Enabled = true;
                     dtStartTime.Enabled = true;
+                    lblScheduleStatus.Text = Program.sScheduleStatus = string.Format("{0}: {1} {2}", cmbScheduleType.Text,
+                        dtStartDate.Value.ToShortDateString(), dtStartTime.Value.ToShortTimeString());
                 }
                 else
                 {
@@ -243,6 +247,7 @@ namespace VideoGrabber
                     dtStartDate.Enabled = false;
                     lblStartTime.Enabled = false;
                     dtStartTime.Enabled = false;
+                    lblScheduleStatus.Text = Program.sScheduleStatus = VideoGrabber.Properties.Resources.Main_lblScheduleStatusText;
                 }
             }
             catch (Exception ex)

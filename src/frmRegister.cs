@@ -131,6 +131,9 @@ namespace VideoGrabber
                 lblSubHeading.Text = string.Format(Properties.Resources.Register_SubHeading, Program.sApplicationProduct);
                 this.lnkContinueTrial.Text = Properties.Resources.Register_ContinueTrial;
 
+                // Mono stacks a child window over its siblings only when it is shown, so the close
+                // button is hidden here and shown below, over the header panel.
+                btnClose.Visible = false;
                 if (Program.bRegistered)
                 {
                     lnkContinueTrial.Visible = false;

@@ -1086,7 +1086,7 @@ namespace VideoGrabber.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Trial: one download at a time.
+        ///   Looks up a localized string similar to Trial: 5 active downloads.
         /// </summary>
         internal static string Main_lblMaxActiveDownloadLimitTrialText {
             get {
@@ -2123,7 +2123,7 @@ namespace VideoGrabber.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The trial version downloads one video at a time..
+        ///   Looks up a localized string similar to The trial version downloads up to 5 videos at a time..
         /// </summary>
         internal static string Register_simultaneousline1 {
             get {
@@ -2132,7 +2132,7 @@ namespace VideoGrabber.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Register to download several videos at once..
+        ///   Looks up a localized string similar to Register to download more videos at once..
         /// </summary>
         internal static string Register_simultaneousline2 {
             get {

@@ -30,9 +30,8 @@ namespace VideoGrabber.Tests
                 bool bClosed = false;
                 oForm.FormClosed += (sender, e) => bClosed = true;
                 oForm.Show();
-                Application.DoEvents();
 
-                Assert.Equal(Color.Red.ToArgb(), Drawn(btnClose));
+                Assert.Equal(Color.Red.ToArgb(), OnScreen(btnClose));
                 Call(btnClose, "OnMouseEnter", EventArgs.Empty);
                 Assert.Equal(Color.Lime.ToArgb(), Drawn(btnClose));
                 SendMouse(btnClose, WM_LBUTTONDOWN);
@@ -128,6 +127,25 @@ namespace VideoGrabber.Tests
             {
                 oControl.DrawToBitmap(oBitmap, new Rectangle(0, 0, oControl.Width, oControl.Height));
                 return oBitmap.GetPixel(oControl.Width / 2, oControl.Height / 2).ToArgb();
+            }
+        }
+
+        // The colour the screen shows in the control's middle once the form has been drawn, so a
+        // control that another one covers does not pass.
+        private static int OnScreen(Control oControl)
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(25);
+            }
+            using (Bitmap oBitmap = new Bitmap(1, 1))
+            {
+                using (Graphics g = Graphics.FromImage(oBitmap))
+                {
+                    g.CopyFromScreen(oControl.PointToScreen(new Point(oControl.Width / 2, oControl.Height / 2)), Point.Empty, new Size(1, 1));
+                }
+                return oBitmap.GetPixel(0, 0).ToArgb();
             }
         }
 

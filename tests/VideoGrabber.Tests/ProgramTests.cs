@@ -46,13 +46,15 @@ namespace VideoGrabber.Tests
                     Program.sQuality = "HD 720";
                     Program.nMaxHistoryCount = 25;
                     Program.ShowDownloadComplete = false;
-                    Assert.True(Program.SaveSettings());
 
-                    // The language menu writes its choice itself (frmMain.SaveLanguagueSettings).
+                    // The language menu writes its choice itself (frmMain.SaveLanguagueSettings),
+                    // and a later Settings save keeps it.
+                    Program.sLanguageCode = "en";
                     using (RegistryKey oKey = Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey(Program.sRegistrySubLocation))
                     {
                         oKey.SetValue("Language", "de");
                     }
+                    Assert.True(Program.SaveSettings());
 
                     Program.sLocation = "elsewhere";
                     Program.bUseProxy = false;
@@ -62,7 +64,6 @@ namespace VideoGrabber.Tests
                     Program.sQuality = "Best Available";
                     Program.nMaxHistoryCount = 100;
                     Program.ShowDownloadComplete = true;
-                    Program.sLanguageCode = "en";
 
                     Program.ReadSettings();
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -155,36 +154,6 @@ namespace VideoGrabber.Tests
                 List<string> lstShown = ClickRegisterNow(oRegister, sWellFormedKey);
                 Assert.Equal(new[] { Properties.Resources.Main_UnKnownError }, lstShown);
                 AssertStillUnregistered(oMain);
-            });
-        }
-
-        [Fact]
-        public void TrialDaysComeFromTheStoredFirstRunDate()
-        {
-            UiTest.InTestRegistry(sFolder =>
-            {
-                string[] sFirstRuns = { null, DateTime.Today.AddDays(-10).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
-                    DateTime.Today.AddDays(-40).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
-                    DateTime.Today.AddDays(5).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) };
-                int[] nExpected = { Program.nTrialDays, Program.nTrialDays - 10, 0, 0 };
-                for (int i = 0; i < sFirstRuns.Length; i++)
-                {
-                    using (RegistryKey oKey = Registry.CurrentUser.CreateSubKey(Program.sRegistryLocation))
-                    {
-                        if (sFirstRuns[i] == null)
-                        {
-                            oKey.DeleteValue("FirstRun", false);
-                        }
-                        else
-                        {
-                            oKey.SetValue("FirstRun", sFirstRuns[i]);
-                        }
-                    }
-                    Program.ReadSettings();
-                    Assert.Equal(nExpected[i], Program.nDaysRemaining);
-                    Assert.Equal(nExpected[i] == 0, Program.bExpired);
-                    Assert.False(Program.bRegistered);
-                }
             });
         }
 
