@@ -434,6 +434,7 @@ namespace VideoGrabber
         #region Event raisers
         private void DownloadStartedHandler(object sender, string sTitle, string sImagePath)
         {
+            m_tryUnknown = false;
             if (DownloadStarted != null)
             {
                 DownloadStarted(sender, sTitle, sImagePath);
@@ -442,6 +443,15 @@ namespace VideoGrabber
 
         private void DownloadErrorHandler(object sender, Exception oError)
         {
+            // The scan of an unknown site's page found nothing to download: the helper program
+            // tries the same address, and reports "not supported" itself if it fails too.
+            if (m_tryUnknown)
+            {
+                m_tryUnknown = false;
+                m_DownloadState = enumDownloadState.Downloading;
+                StartDownloadUnknown();
+                return;
+            }
             if (DownloadError != null)
             {
                 DownloadError(sender, oError);
@@ -505,6 +515,8 @@ namespace VideoGrabber
             try
             {
                 m_DownloadState = enumDownloadState.ErrorOccured;
+                // A login cancelled or refused is final: no retry asks for it again.
+                m_RetryCountForError = m_MaxRetryCountForError;
                 DownloadErrorHandler(this, new Exception(GetCultureSpecificResourceString("Main_UnKnownError")));
                 SaveDetail();
             }
@@ -1179,7 +1191,7 @@ namespace VideoGrabber
                     return;
                 }
                 m_Pause = m_Cancel = m_Stop = false;
-                m_tryUnknown = true;
+                m_tryUnknown = false;
                 oErrorObj = null;
                 Thread oThread = new Thread(new ThreadStart(StartDownload));
                 oThread.IsBackground = true;
@@ -1256,7 +1268,12 @@ namespace VideoGrabber
                 else if (sHost.Contains("usawatchdog")) StartDownloadusawatchdog();
                 else if (sHost.Contains("worldfloat")) StartDownloadWorldFloat();
                 else if (sHost.Contains("zerodollar")) StartDownloadZeroDollar();
-                else StartDownloadUnknown();
+                else
+                {
+                    // The page is scanned first; DownloadErrorHandler hands it to the helper.
+                    m_tryUnknown = true;
+                    StartDownloadUnknown();
+                }
             }
             catch (Exception oException)
             {

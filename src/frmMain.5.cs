@@ -97,7 +97,7 @@ namespace VideoGrabber
                         }
                     }
 
-
+                    CheckForPendingDownloadAndStart();
 
                     // Button enablement depends on the states just set, so it runs after them.
                     EnableActionButtons();

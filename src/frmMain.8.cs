@@ -28,6 +28,13 @@ namespace VideoGrabber
                 ShowHideEmptyVideoFrame();
                 UpdateDownloadCount();
 
+                // "Original" at its first resolution is the choice that converts nothing; its
+                // CheckedChanged handler fills the resolution list.
+                optSameAsOriginal.Checked = true;
+                // The schedule status follows the start date and time as well as the type.
+                dtStartDate.ValueChanged += cmbScheduleType_SelectedIndexChanged;
+                dtStartTime.ValueChanged += cmbScheduleType_SelectedIndexChanged;
+
                 // A scheduled task starts the program as "<exe> Fastisch <scheduleId>": it runs
                 // in the tray and tmrIndividualDownload starts that schedule's downloads.
                 string[] sCommandLine = Environment.GetCommandLineArgs();

@@ -139,6 +139,42 @@ namespace VideoGrabber.Tests
             }
         }
 
+        [Fact]
+        public void UnknownPageWithoutMediaLink_GoesToTheHelper_AndAMissingPageEndsNotSupported()
+        {
+            using (LocalServer oServer = new LocalServer())
+            {
+                byte[] oBody = LocalServer.MakeBody(200000);
+                oServer.Add("/show/stream42", oBody, "video/mp4");
+                // The page's scan finds no media address (no ".mp4" in it), the helper reads the video tag.
+                string sPage = oServer.Add("/show/page.html", "<html><head><title>Local Page</title></head>\n<body>\n"
+                    + "<video controls><source src=\"stream42\" type=\"video/mp4\"></video>\n</body></html>");
+                string[] sUrls = { sPage, oServer.Url("/show/missing.html") };
+                foreach (string sUrl in sUrls)
+                {
+                    VideoDownloader oVD = NewDownloader(sUrl, NewFolder());
+                    Exception oError = null;
+                    ManualResetEvent oDone = new ManualResetEvent(false);
+                    oVD.Complete += (s, e) => oDone.Set();
+                    oVD.DownloadError += (s, ex) => { oError = ex; oDone.Set(); };
+
+                    oVD.DownloadVideo();
+
+                    Assert.True(oDone.WaitOne(60000), "no Complete or DownloadError");
+                    Assert.True(oVD.HelperDownloading);
+                    if (sUrl == sPage)
+                    {
+                        Assert.Null(oError);
+                        Assert.Equal(oBody, File.ReadAllBytes(oVD.FileName));
+                    }
+                    else
+                    {
+                        Assert.Equal(Properties.Resources.VideoDownload_NotSupported, oError.Message);
+                    }
+                }
+            }
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -173,6 +209,15 @@ namespace VideoGrabber.Tests
                 Assert.NotNull(oError);
                 Assert.Equal(1, nLoginRequests);
                 Assert.Equal(VideoDownloader.enumDownloadState.ErrorOccured, oVD.DownloadState);
+                // A login not given is final: frmMain retries no further.
+                if (!bGiveLogin)
+                {
+                    Assert.Equal(oVD.MaxRetryCountForError, oVD.RetryCountForError);
+                }
+                else
+                {
+                    Assert.Equal(Properties.Resources.VideoDownload_NotSupported, oError.Message);
+                }
             }
         }
     }

@@ -34,24 +34,20 @@ namespace VideoGrabber.Tests
                         string sUrl = oServer.Add("/clip1.mp4", oBody, "video/mp4");
                         string sUrl2 = oServer.Add("/clip2.mp4", oBody, "video/mp4");
 
+                        // The conversion options are left as the window opens them: nothing is converted.
                         oForm = UiTest.NewMainForm();
-                        UiTest.Field<RadioButton>(oForm, "optSameAsOriginal").Checked = true;
-                        ComboBox cmbConvFormatRes = UiTest.Field<ComboBox>(oForm, "cmbConvFormatRes");
-                        if (cmbConvFormatRes.Items.Count > 0)
-                        {
-                            cmbConvFormatRes.SelectedIndex = 0;
-                        }
                         UiTest.Field<ComboBox>(oForm, "cmbScheduleType").SelectedIndex = 1; // Once
                         DateTime dtStart = DateTime.Now.AddMinutes(1);
                         UiTest.Field<DateTimePicker>(oForm, "dtStartDate").Value = dtStart;
                         UiTest.Field<DateTimePicker>(oForm, "dtStartTime").Value = dtStart;
 
                         // A second download at the same time joins the same schedule and task.
-                        UiTest.AnswerMessageBoxes(() =>
+                        List<string> lstShown = UiTest.AnswerMessageBoxes(() =>
                         {
                             oForm.StartDownload(sUrl);
                             oForm.StartDownload(sUrl2);
                         });
+                        Assert.Contains(Properties.Resources.Main_VideoScheduled, lstShown);
 
                         Dictionary<string, VideoDownloader> oDownloadDict = UiTest.Field<Dictionary<string, VideoDownloader>>(oForm, "oDownloadDict");
                         VideoDownloader oVD = oDownloadDict.Values.Single(o => o.Videourl == sUrl);
@@ -80,6 +76,7 @@ namespace VideoGrabber.Tests
                             && oVD2.DownloadState == VideoDownloader.enumDownloadState.Completed, 60000), "states " + oVD.DownloadState + ", " + oVD2.DownloadState);
                         Assert.Equal(oBody, File.ReadAllBytes(oVD.FileName));
                         Assert.Equal(oBody, File.ReadAllBytes(oVD2.FileName));
+                        Assert.Equal(2, Directory.GetFiles(sFolder).Length);
 
                         // The schedule's downloads are removed: the next start drops the schedule and its task.
                         foreach (DataGridViewRow oRow in UiTest.Field<DataGridView>(oForm, "gvDownloadList").Rows)
