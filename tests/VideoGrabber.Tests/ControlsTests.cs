@@ -31,7 +31,7 @@ namespace VideoGrabber.Tests
                 oForm.FormClosed += (sender, e) => bClosed = true;
                 oForm.Show();
 
-                Assert.Equal(Color.Red.ToArgb(), OnScreen(btnClose));
+                Assert.True(UiTest.WaitFor(() => OnScreen(btnClose) == Color.Red.ToArgb(), 5000), "the close button is not on the screen");
                 Call(btnClose, "OnMouseEnter", EventArgs.Empty);
                 Assert.Equal(Color.Lime.ToArgb(), Drawn(btnClose));
                 SendMouse(btnClose, WM_LBUTTONDOWN);
@@ -130,15 +130,10 @@ namespace VideoGrabber.Tests
             }
         }
 
-        // The colour the screen shows in the control's middle once the form has been drawn, so a
-        // control that another one covers does not pass.
+        // The colour the screen shows in the control's middle, so a control that another one
+        // covers does not pass.
         private static int OnScreen(Control oControl)
         {
-            for (int i = 0; i < 20; i++)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(25);
-            }
             using (Bitmap oBitmap = new Bitmap(1, 1))
             {
                 using (Graphics g = Graphics.FromImage(oBitmap))
