@@ -109,7 +109,6 @@ namespace VideoGrabber
                 CultureInfo oCulture = new CultureInfo(sLanguageCode);
                 Thread.CurrentThread.CurrentUICulture = oCulture;
                 Properties.Resources.Culture = oCulture;
-                sScheduleStatus = Properties.Resources.Main_lblScheduleStatusText;
             }
             catch (Exception ex)
             {
