@@ -427,9 +427,11 @@ namespace VideoGrabber
             }
             catch (Exception ex)
             {
-                // Failures after the fetch are only logged. The download state is not changed and
-                // no error handler is raised.
+                // Failures after the fetch are logged, the download state is set to ErrorOccured
+                // and the error handler is raised.
                 oErrorLog.Write("StartDownloadCollegeHumor", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
             }
         }
 
@@ -516,7 +518,7 @@ namespace VideoGrabber
                         // The callback wrapper is cut away by keeping the text from the first "{"
                         // to the last "}". For example, "json1({\"media\":…});" becomes
                         // "{\"media\":…}". A body without braces makes Substring throw, and the
-                        // outer catch only logs that.
+                        // outer catch reports that as a failed download.
                         int startIndex = responseStr.IndexOf("{");
                         int endIndex = responseStr.LastIndexOf("}");
                         responseStr = responseStr.Substring(startIndex, (endIndex - startIndex + 1));
@@ -824,6 +826,8 @@ namespace VideoGrabber
             catch (Exception ex)
             {
                 oErrorLog.Write("StartDownloadAcademicearth", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
             }
         }
         #endregion
