@@ -362,8 +362,8 @@ namespace VideoGrabber
                     fileName = Regex.Replace(fileName, "[" + Regex.Escape(invalidChars) + "]", "");
                 }
 
-                // With no usable rows, this method ends without raising an error or saving
-                // details.
+                // With no usable rows, this method sets the error state and raises the error
+                // event.
                 if (oTable.Rows.Count > 0)
                 {
                     // The preferred quality is derived from m_Quality only on the first pass, with
@@ -469,6 +469,12 @@ namespace VideoGrabber
 
                     Start();
 
+                }
+                else
+                {
+                    m_DownloadState = enumDownloadState.ErrorOccured;
+                    Exception exception = new Exception(GetCultureSpecificResourceString("VideoDownload_ErrorOccured"));
+                    DownloadErrorHandler(this, exception);
                 }
             }
             catch (Exception ex)
