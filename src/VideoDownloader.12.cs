@@ -40,8 +40,9 @@ namespace VideoGrabber
                 res = (HttpWebResponse)req.GetResponse();
                 // The page is read as the system ANSI code page. Titles taken from it are
                 // re-decoded as UTF-8 further down.
-                StreamReader sr = new StreamReader(res.GetResponseStream(), Encoding.Default);
-                strSource = sr.ReadToEnd();
+                using (StreamReader sr = new StreamReader(res.GetResponseStream(), Encoding.Default))
+                    strSource = sr.ReadToEnd();
+                res.Close();
             }
             catch (Exception exc)
             {
@@ -75,7 +76,10 @@ namespace VideoGrabber
                         req.Proxy = null;
                     Program.DoNotUnEscape(req.Address);
                     res = (HttpWebResponse)req.GetResponse();
-                    string sXMLResponse = new StreamReader(res.GetResponseStream(), Encoding.Default).ReadToEnd();
+                    string sXMLResponse;
+                    using (StreamReader xmlReader = new StreamReader(res.GetResponseStream(), Encoding.Default))
+                        sXMLResponse = xmlReader.ReadToEnd();
+                    res.Close();
                     XmlDocument xmlDoc = new XmlDocument();
                     // With no resolver, external DTDs and entities in the fetched XML are not
                     // loaded.
@@ -350,6 +354,13 @@ namespace VideoGrabber
                             return;
                         }
                     }
+                    if (string.IsNullOrEmpty(downloadurl))
+                    {
+                        m_DownloadState = enumDownloadState.ErrorOccured;
+                        Exception exc = new Exception(GetCultureSpecificResourceString("VideoDownload_ErrorOccured"));
+                        DownloadErrorHandler(this, exc);
+                        return;
+                    }
                     // The file name is built as Location\Title_quality.ext, for example
                     // "C:\Videos\My Clip_large.mp4". The quality used is the one finally selected,
                     // after any user choice.
@@ -379,9 +390,12 @@ namespace VideoGrabber
             }
             catch (Exception exc)
             {
-                // Any parse or network failure after the page fetch is only logged, with the
-                // method name as the source.
+                // Any parse or network failure after the page fetch is logged, with the
+                // method name as the source, and reported.
                 oErrorLog.Write("StartDownloadAnitube", exc.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, exc);
+                SaveDetail();
             }
         }
 
@@ -409,8 +423,9 @@ namespace VideoGrabber
                     req.Proxy = null;
                 Program.DoNotUnEscape(req.Address);
                 res = (HttpWebResponse)req.GetResponse();
-                StreamReader sr = new StreamReader(res.GetResponseStream(), Encoding.Default);
-                strSource = sr.ReadToEnd();
+                using (StreamReader sr = new StreamReader(res.GetResponseStream(), Encoding.Default))
+                    strSource = sr.ReadToEnd();
+                res.Close();
             }
             catch (Exception exc)
             {
@@ -465,7 +480,10 @@ namespace VideoGrabber
                             req.Proxy = null;
                         Program.DoNotUnEscape(req.Address);
                         res = (HttpWebResponse)req.GetResponse();
-                        string xmlText = new StreamReader(res.GetResponseStream(), Encoding.Default).ReadToEnd();
+                        string xmlText;
+                        using (StreamReader xmlReader = new StreamReader(res.GetResponseStream(), Encoding.Default))
+                            xmlText = xmlReader.ReadToEnd();
+                        res.Close();
                         if (!string.IsNullOrEmpty(xmlText))
                         {
                             XmlDocument xmlDoc = new XmlDocument();
@@ -656,7 +674,7 @@ namespace VideoGrabber
                     Byte[] btemptitle = System.Text.Encoding.Default.GetBytes(sVideoTitle);
                     sVideoTitle = Encoding.UTF8.GetString(btemptitle);
                     sVideoTitle = DecodedUrl(sVideoTitle);
-                    // Entities are decoded here as well as after the re-decode below, so doubly
+                    // Entities are decoded here as well as below, so doubly
                     // escaped titles such as "&amp;amp;" end up as "&".
                     sVideoTitle = HttpUtility.HtmlDecode(sVideoTitle);
                     sVideoTitle = sVideoTitle.Replace("|", string.Empty);
@@ -664,8 +682,11 @@ namespace VideoGrabber
                 }
                 if (!string.IsNullOrEmpty(sVideoTitle))
                 {
-                    Byte[] btemptitle = System.Text.Encoding.Default.GetBytes(sVideoTitle);
-                    sVideoTitle = Encoding.UTF8.GetString(btemptitle);
+                    if (match == null || string.IsNullOrEmpty(match.Value) || match.Groups.Count <= 1)
+                    {
+                        Byte[] btemptitle = System.Text.Encoding.Default.GetBytes(sVideoTitle);
+                        sVideoTitle = Encoding.UTF8.GetString(btemptitle);
+                    }
                     sTitle = HttpUtility.HtmlDecode(sVideoTitle);
                     m_VideoTitle = sVideoTitle = sTitle;
                     // Invalid file-name characters are removed only from the file-name form, and
@@ -732,6 +753,13 @@ namespace VideoGrabber
                             return;
                         }
                     }
+                    if (string.IsNullOrEmpty(downloadurl))
+                    {
+                        m_DownloadState = enumDownloadState.ErrorOccured;
+                        Exception exc = new Exception(GetCultureSpecificResourceString("VideoDownload_ErrorOccured"));
+                        DownloadErrorHandler(this, exc);
+                        return;
+                    }
                     // Same naming rule as Anitube: Location\Title_quality.ext built from the final
                     // quality.
                     sTitle = Path.Combine(m_Location, (sTitle + "_" + m_QualityWithoutSpace + extension)).ToString();
@@ -759,9 +787,12 @@ namespace VideoGrabber
             }
             catch (Exception exc)
             {
-                // Any failure after the page fetch is only logged, with the method name as the
-                // source.
+                // Any failure after the page fetch is logged, with the method name as the
+                // source, and reported.
                 oErrorLog.Write("StartDownloadFlickr", exc.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, exc);
+                SaveDetail();
             }
         }
         #endregion
