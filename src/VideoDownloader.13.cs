@@ -187,8 +187,7 @@ private void StartDownloadAdobeTv()
                                             if (!string.IsNullOrEmpty(height))
                                             {
                                                 // A non-numeric height throws here. The outer catch
-                                                // only logs it, so the download state is not changed
-                                                // and no error event is raised.
+                                                // sets the error state and raises the error event.
                                                 intHeight = Convert.ToInt32(height);
                                             }
                                         }
@@ -379,6 +378,12 @@ private void StartDownloadAdobeTv()
                             return;
                         }
                     }
+                    if (string.IsNullOrEmpty(strDownloadUrl))
+                    {
+                        m_DownloadState = enumDownloadState.ErrorOccured;
+                        DownloadErrorHandler(this, new Exception(GetCultureSpecificResourceString("VideoDownload_ErrorOccured")));
+                        return;
+                    }
                     // For example, title "My Clip", quality "hd720" and extension ".mp4" give "My
                     // Clip_hd720.mp4" inside m_Location.
                     strFileName = Path.Combine(m_Location, strFileName + "_" + m_QualityWithoutSpace + strExt);
@@ -420,9 +425,12 @@ private void StartDownloadAdobeTv()
             }
             catch (Exception ex)
             {
-                // Errors while parsing or choosing a stream are only logged here; the state and
-                // listeners are left as they were at the time of the throw.
+                // Errors while parsing or choosing a stream are logged, the state is set to
+                // ErrorOccured and listeners are told.
                 oErrorLog.Write("StartDownloadAdobeTv", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
+                SaveDetail();
             }
         }
 		
@@ -769,6 +777,12 @@ private void StartDownloadAdobeTv()
                             return;
                         }
                     }
+                    if (string.IsNullOrEmpty(strDownloadUrl))
+                    {
+                        m_DownloadState = enumDownloadState.ErrorOccured;
+                        DownloadErrorHandler(this, new Exception(GetCultureSpecificResourceString("VideoDownload_ErrorOccured")));
+                        return;
+                    }
                     strFileName = Path.Combine(m_Location, strFileName + "_" + m_QualityWithoutSpace + strExt);
 
                     strFileName = GetUniqueFileName(strFileName);
@@ -799,6 +813,9 @@ private void StartDownloadAdobeTv()
             catch (Exception ex)
             {
                 oErrorLog.Write("StartDownloadS56", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
+                SaveDetail();
             }
         }
         /// <summary>
@@ -897,7 +914,7 @@ private void StartDownloadAdobeTv()
                                 {
 									int intHeight =  0;
                                     // A non-numeric height throws and ends in the outer catch,
-                                    // which only logs it.
+                                    // which reports it as an error.
                                     intHeight = Convert.ToInt32(res2[1]);
 									if (intHeight > 2160)
 									{
@@ -1080,6 +1097,9 @@ private void StartDownloadAdobeTv()
             catch (Exception ex)
             {
                 oErrorLog.Write("StartDownloadBambuser", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
+                SaveDetail();
             }
         }
         /// <summary>
