@@ -291,15 +291,16 @@ namespace VideoGrabber
             }
             finally
             {
-                // These null assignments affect only local copies. The response and its stream are
-                // never closed or disposed here, so the connection is freed only when the objects
-                // are finalized.
+                // The response and its stream are closed here so the connection is released. The
+                // null assignments affect only local copies.
                 if (resStream != null)
                 {
+                    resStream.Close();
                     resStream = null;
                 }
                 if (res != null)
                 {
+                    res.Close();
                     res = null;
                 }
                 if (req != null)
@@ -800,7 +801,7 @@ namespace VideoGrabber
                                                 // Takes the first href ending in a known video
                                                 // extension. The row is always typed mp4 whatever
                                                 // extension matched.
-                                                sPattern = @"href=""\b([\S ]+(\.mp4|\.avi|\.flv|\.webm|\.wmv).*?)\s";
+                                                sPattern = @"href=""\b([^""]+?(\.mp4|\.avi|\.flv|\.webm|\.wmv)[^""]*)""";
                                                 Match rmatch = Regex.Match(sTheHTML, sPattern, RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
                                                 if (rmatch != null && !string.IsNullOrEmpty(rmatch.Value) && rmatch.Groups.Count > 1)
                                                 {
@@ -906,8 +907,8 @@ namespace VideoGrabber
                         }
                     }
                     // When the requested quality is missing, the listener may pick another label
-                    // through the ref parameter. With no QualityNotAvailable listener, sMabUrl
-                    // stays empty and the download starts with an empty URL.
+                    // through the ref parameter. With no QualityNotAvailable listener, an error is
+                    // reported instead.
                     if (string.IsNullOrEmpty(sMabUrl))
                     {
                         if (QualityNotAvailable != null)
@@ -926,6 +927,14 @@ namespace VideoGrabber
                                 SaveDetail();
                                 return;
                             }
+                        }
+                        else
+                        {
+                            m_DownloadState = enumDownloadState.ErrorOccured;
+                            Exception oAgain = new Exception(GetCultureSpecificResourceString("VideoDownload_ErrorOccured"));
+                            DownloadErrorHandler(this, oAgain);
+                            SaveDetail();
+                            return;
                         }
                     }
                     sNormalVideoTitle = Path.Combine(m_Location, sNormalVideoTitle + "_" + m_QualityWithoutSpace + stype);
