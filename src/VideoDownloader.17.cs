@@ -257,8 +257,8 @@ namespace VideoGrabber
                                                     string[] arrLabel = strLabel.Split(new string[] { "_" }, StringSplitOptions.None);
                                                     // A label with no "_" leaves arrLabel with one
                                                     // element, so indexing [1] throws; the outer catch
-                                                    // logs it and the method ends without reporting an
-                                                    // error or starting a download. Expected form is
+                                                    // logs it, marks the download as failed and reports
+                                                    // the error. Expected form is
                                                     // "<type>_<height>", e.g. "mp4_720" gives type "mp4"
                                                     // and height "720".
                                                     string height = arrLabel[1];
@@ -425,9 +425,12 @@ namespace VideoGrabber
             }
             catch (Exception ex)
             {
-                // This catch only logs. Unlike the fetch catch above, it does not set the error
-                // state or raise the error event.
+                // Like the fetch catch above, this catch sets the error state and raises the
+                // error event.
                 oErrorLog.Write("StartDownloadLemonde", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
+                SaveDetail();
             }
 
         }
@@ -644,8 +647,7 @@ namespace VideoGrabber
         }
            
         /// <summary>
-        /// Unlike the other entry points this does not check ShouldContinue first, and its catch
-        /// only logs without setting the error state.
+        /// Unlike the other entry points this does not check ShouldContinue first.
         /// </summary>
         private void StartDownloadS56_2()
         {
@@ -704,6 +706,9 @@ namespace VideoGrabber
             catch (Exception ex)
             {
                 oErrorLog.Write("StartDownloadS56_2", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
+                SaveDetail();
                                     
             }
         }
