@@ -250,9 +250,12 @@ namespace VideoGrabber
             }
             catch (Exception ex)
             {
-                // Failures in parsing and selection are only logged here. m_DownloadState is not
-                // changed and no error event is raised.
+                // Failures in parsing and selection are logged, the state is set to error and an
+                // error event is raised.
                 oErrorLog.Write("StartDownloadBing", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
+                this.SaveDetail();
             }
         }
 
@@ -374,7 +377,7 @@ namespace VideoGrabber
 
                         #region New Code for getting ALL Video URLs
                         // The cast throws if the config JSON is not an object. That exception ends
-                        // in the catch at the bottom and is only logged.
+                        // in the catch at the bottom, which reports the error.
                         Hashtable hashResult = (Hashtable)cJson.JsonDecode(strSource);
                         if (hashResult.ContainsKey("video"))
                         {
@@ -629,9 +632,12 @@ namespace VideoGrabber
                     }
                     catch (Exception ex)
                     {
-                        // Parsing failures here are only logged. The state is left as it was and
-                        // no error event is raised.
+                        // Parsing failures here are logged, the state is set to error and an
+                        // error event is raised.
                         oErrorLog.Write("StartDownloadVimeo", ex.Message);
+                        m_DownloadState = enumDownloadState.ErrorOccured;
+                        DownloadErrorHandler(this, ex);
+                        this.SaveDetail();
                     }
                 }
                 else
