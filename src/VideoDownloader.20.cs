@@ -481,7 +481,7 @@ namespace VideoGrabber
                     }
                     // When the requested quality is missing, the handler may let the user pick a
                     // row from the table. If no handler is attached, strURL stays empty and the
-                    // download starts with an empty URL.
+                    // download is reported as an error.
                     if (string.IsNullOrEmpty(strURL) && QualityNotAvailable != null)
                     {
                         if (oTable != null && oTable.Rows.Count > 0)
@@ -508,6 +508,13 @@ namespace VideoGrabber
                         m_VideoTitle = strDecodedTitle = videoTitle;
                         string invalidChars = new string(System.IO.Path.GetInvalidFileNameChars());
                         videoTitle = Regex.Replace(videoTitle, "[" + Regex.Escape(invalidChars) + "]", "");
+                    }
+                    if (string.IsNullOrEmpty(strURL))
+                    {
+                        m_DownloadState = enumDownloadState.ErrorOccured;
+                        Exception ex = new Exception(GetCultureSpecificResourceString("VideoDownload_ErrorOccured"));
+                        DownloadErrorHandler(this, ex);
+                        return;
                     }
                     // The file name is title, underscore, quality, then extension. For example,
                     // "Clip" with "hd720" and ".flv" gives "Clip_hd720.flv" under m_Location.
@@ -538,9 +545,11 @@ namespace VideoGrabber
             }
             catch (Exception ex)
             {
-                // Exceptions are only logged here. The state is not set to ErrorOccured on this
-                // path, so callers see no error event.
+                // Exceptions are logged here, the state is set to ErrorOccured and the error
+                // event is raised.
                 oErrorLog.Write("StartDownloadPandoraTv", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
             }
         }
 
@@ -897,9 +906,10 @@ namespace VideoGrabber
             }
             catch (Exception ex)
             {
-                // As with the other site, an exception is only logged and leaves the state
-                // unchanged.
+                // As with the other site, an exception is logged and reported as an error.
                 oErrorLog.Write("StartDownloadRutube", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
             }
         }
         #endregion
