@@ -228,9 +228,12 @@ namespace VideoGrabber
             }
             catch (Exception ex)
             {
-                // Errors here are only logged. State and listeners are left as they were at the
-                // moment of failure.
+                // Errors here are logged, the state moves to ErrorOccured, listeners are told and
+                // the detail is saved.
                 this.oErrorLog.Write(nameof(StartDownloadFmoviespe), ex.Message);
+                this.m_DownloadState = VideoDownloader.enumDownloadState.ErrorOccured;
+                this.DownloadErrorHandler(this, ex);
+                this.SaveDetail();
             }
         }
 
@@ -357,7 +360,7 @@ namespace VideoGrabber
             catch (Exception ex)
             {
                 this.oErrorLog.Write(nameof(StartDownloadInspiretv), ex.Message);
-                // Unlike the method above, a failure here moves to ErrorOccured, tells listeners
+                // Like the method above, a failure here moves to ErrorOccured, tells listeners
                 // and saves the detail.
                 this.m_DownloadState = VideoDownloader.enumDownloadState.ErrorOccured;
                 this.DownloadErrorHandler(this, ex);
