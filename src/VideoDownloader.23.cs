@@ -428,8 +428,7 @@ namespace VideoGrabber
                         }
                     }
                     // The user is asked to pick only when a handler is attached. With no handler,
-                    // downloadUrl can stay empty and the code still goes on to build the file
-                    // name.
+                    // an empty downloadUrl is reported as an error below.
                     if (string.IsNullOrEmpty(downloadUrl) && QualityNotAvailable != null)
                     {
                         if (oTable != null && oTable.Rows.Count > 0)
@@ -447,6 +446,13 @@ namespace VideoGrabber
                             this.DownloadErrorHandler(this, ex);
                             return;
                         }
+                    }
+                    if (string.IsNullOrEmpty(downloadUrl))
+                    {
+                        m_DownloadState = VideoDownloader.enumDownloadState.ErrorOccured;
+                        Exception ex = new Exception(GetCultureSpecificResourceString("VideoDownload_ErrorOccured"));
+                        this.DownloadErrorHandler(this, ex);
+                        return;
                     }
                     // Example: title "My Clip", quality "hd720" and extension ".mp4" give
                     // "<location>\My Clip_hd720.mp4". In the path taken through GetDownloadUrl the
@@ -806,8 +812,8 @@ namespace VideoGrabber
                             downloadUrl = GetDownloadUrl(oTable, m_QualityWithoutSpace, ref extensionFromUrl);
                         }
                     }
-                    // Without a QualityNotAvailable handler, an empty downloadUrl still leads on
-                    // to the download start below.
+                    // Without a QualityNotAvailable handler, an empty downloadUrl is reported as
+                    // an error below.
                     if (string.IsNullOrEmpty(downloadUrl) && QualityNotAvailable != null)
                     {
                         if (oTable != null && oTable.Rows.Count > 0)
@@ -823,6 +829,13 @@ namespace VideoGrabber
                             this.DownloadErrorHandler(this, ex);
                             return;
                         }
+                    }
+                    if (string.IsNullOrEmpty(downloadUrl))
+                    {
+                        m_DownloadState = VideoDownloader.enumDownloadState.ErrorOccured;
+                        Exception ex = new Exception(GetCultureSpecificResourceString("VideoDownload_ErrorOccured"));
+                        this.DownloadErrorHandler(this, ex);
+                        return;
                     }
                     // The name is built as the title, then "_" and the quality, then the
                     // extension, under m_Location. For example: "<location>\Clip_hd1080.mp4".
