@@ -477,9 +477,12 @@ namespace VideoGrabber
                     }
                     catch (Exception ex)
                     {
-                        // Failures in this block are only logged. The download state and the error
-                        // handler are not touched.
+                        // Failures in this block are logged and reported through the error
+                        // handler.
                         oErrorLog.Write("StartDownloadVimeo", ex.Message);
+                        m_DownloadState = enumDownloadState.ErrorOccured;
+                        DownloadErrorHandler(this, ex);
+                        SaveDetail();
                     }
                 }
                 else
