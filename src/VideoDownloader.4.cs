@@ -49,7 +49,7 @@ namespace VideoGrabber
                     if (m2 != null && !string.IsNullOrEmpty(m2.Value) && m2.Groups.Count > 1)
                     {
                         sVideoId = m2.Groups[1].ToString();
-                        sVideoCode2 = "https://www.dailymotion.com/video/" + sVideoId;
+                        sVideoUrl = sVideoCode2 = "https://www.dailymotion.com/video/" + sVideoId;
                     }
                 }
                 else
@@ -64,7 +64,7 @@ namespace VideoGrabber
                 }
 
                 // The embed form of the page is what gets requested, and it is built from the URL
-                // as the caller passed it.
+                // as the caller passed it, with a short link already expanded.
                 if (!sVideoCode2.Contains("dailymotion.com/embed"))
                 {
                     sVideoUrl = sVideoUrl.Replace("dailymotion.com", "dailymotion.com/embed");
@@ -649,14 +649,18 @@ namespace VideoGrabber
                                             if (string.IsNullOrEmpty(sSelectedHlsUrl))
                                             {
                                                 // The labels above hd1080 only fall back to hd1080.
-                                                // Any other missing label leaves sSelectedHlsUrl
-                                                // empty.
+                                                // Any other missing label falls back to the best
+                                                // variant in the playlist.
                                                 if (sHlsQualityAvailable == "8k" || sHlsQualityAvailable == "4k" || sHlsQualityAvailable == "highres")
                                                 {
                                                     if (dicVideoQualityList.ContainsKey("hd1080"))
                                                     {
                                                         sSelectedHlsUrl = dicVideoQualityList["hd1080"];
                                                     }
+                                                }
+                                                else if (dicVideoQualityList.ContainsKey(sBestAvl))
+                                                {
+                                                    sSelectedHlsUrl = dicVideoQualityList[sBestAvl];
                                                 }
                                             }
                                             string sVideoData = sSelectedHlsUrl;
@@ -805,6 +809,9 @@ namespace VideoGrabber
             catch (Exception exp)
             {
                 oErrorLog.Write("StartDownloadDailyMotion", exp.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, exp);
+                SaveDetail();
             }
             #endregion
         }
