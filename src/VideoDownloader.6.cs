@@ -181,7 +181,7 @@ namespace VideoGrabber
                     m_RetryCountForError = 0;
 
                     //Compare File Sizes and Resume Only if its less than File Size
-                    if (lre < sz || m_IsLiveStream || bDownloadLikeLive)
+                    if (lre < sz || sz < 0 || m_IsLiveStream || bDownloadLikeLive)
                     {
                         // Download
                         hwStream = hwResponse.GetResponseStream();
@@ -263,11 +263,17 @@ namespace VideoGrabber
                         }
 
                         if (hwStream != null)
+                        {
+                            hwStream.Close();
                             hwStream = null;
+                        }
                         if (hwRequest != null)
                             hwRequest = null;
                         if (hwResponse != null)
+                        {
+                            hwResponse.Close();
                             hwResponse = null;
+                        }
                     }
                     else
                     {
@@ -502,11 +508,17 @@ namespace VideoGrabber
                         }
 
                         if (hwStream != null)
+                        {
+                            hwStream.Close();
                             hwStream = null;
+                        }
                         if (hwRequest != null)
                             hwRequest = null;
                         if (hwResponse != null)
+                        {
+                            hwResponse.Close();
                             hwResponse = null;
+                        }
                     }
                     else
                     {
@@ -587,11 +599,12 @@ namespace VideoGrabber
                         string sNewFile = Path.Combine(sPath, Path.GetFileName(m_FileName));
                         var lTsFiles = new List<long> { };
                         var sIgnorNames = new List<string> { };
-                        // The list files and the earlier output are skipped. Every other file name
-                        // must be a plain segment number, or Convert.ToInt64 throws and the outer
-                        // catch ends the recovery.
+                        // The list files, an earlier merge's output and the earlier recording are
+                        // skipped. Every other file name must be a plain segment number, or
+                        // Convert.ToInt64 throws and the outer catch ends the recovery.
                         sIgnorNames.Add("partfilenames.txt");
                         sIgnorNames.Add("filenames.txt");
+                        sIgnorNames.Add("combined.mp4");
                         if (File.Exists(sNewFile))
                         {
                             sPartFilenames = sPartFilenames + "file '" + sNewFile.Replace("'", "'\\''") + "'" + Environment.NewLine;
