@@ -594,11 +594,11 @@ namespace VideoGrabber
                                 // in one refresh.
                                 oVideoUrlsTemp.Add(iSequenceFromContent, sLineUrlFinal);
                                 iSequenceFromContent = iSequenceFromContent + 1;
-                                // iMaxSequence ends one past the last segment listed. The next
-                                // refresh therefore starts from that number, so segments already
+                                // iMaxSequence ends at the last segment listed. The next refresh
+                                // therefore starts one past that number, so segments already
                                 // fetched in earlier batches are skipped unless the playlist
                                 // numbers them higher.
-                                iMaxSequence = iSequenceFromContent;
+                                iMaxSequence = iSequenceFromContent - 1;
                             }
                         }
                     }
@@ -822,7 +822,7 @@ namespace VideoGrabber
                         }
                     }
                     // If the requested quality is missing, a listener may choose another. Without
-                    // a listener, sDownloadUrl can stay empty when the download starts.
+                    // a listener, an error is reported and the download does not start.
                     if (string.IsNullOrEmpty(sDownloadUrl))
                     {
                         if (QualityNotAvailable != null)
@@ -841,6 +841,13 @@ namespace VideoGrabber
                                 DownloadErrorHandler(this, oException);
                                 return;
                             }
+                        }
+                        else
+                        {
+                            m_DownloadState = enumDownloadState.ErrorOccured;
+                            Exception oException = new Exception(GetCultureSpecificResourceString("VideoDownload_ErrorOccured"));
+                            DownloadErrorHandler(this, oException);
+                            return;
                         }
                     }
                     sFileSuffix = Path.Combine(m_Location, sFileSuffix + "_" + m_QualityWithoutSpace + sExt);
