@@ -191,6 +191,15 @@ namespace VideoGrabber
             catch (WebException webEx)
             {
                 oWebresponse = (HttpWebResponse)webEx.Response;
+                if (oWebresponse == null)
+                {
+                    oErrorLog.Write("StartDownloadZeroDollar|DownloadString", webEx.Message);
+
+                    m_DownloadState = enumDownloadState.ErrorOccured;
+                    DownloadErrorHandler(this, webEx);
+                    SaveDetail();
+                    return;
+                }
                 strSource = new StreamReader(oWebresponse.GetResponseStream(), Encoding.Default).ReadToEnd();
             }
             catch (Exception ex)
@@ -332,7 +341,7 @@ namespace VideoGrabber
 
                 // The script assigns the details as a quoted literal ('{...}'), so the pattern
                 // skips the opening quote and captures only the text between the braces.
-                const string sPatternPageId = "__watch\\.videoDetailsJSON[ ]{0,}=[ ]{0,}'{(.*?)};";
+                const string sPatternPageId = "__watch\\.videoDetailsJSON[ ]{0,}=[ ]{0,}'{(.*?)}';";
                 Match m = Regex.Match(strSource, sPatternPageId, RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 if (m != null && !string.IsNullOrEmpty(m.Value))
                 {
@@ -564,6 +573,9 @@ namespace VideoGrabber
             catch (Exception ex)
             {
                 oErrorLog.Write("StartDownloadVeoh", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                Exception oException = new Exception(GetCultureSpecificResourceString("VideoDownload_ErrorOccured"));
+                DownloadErrorHandler(this, oException);
             }
         }
 
@@ -1129,6 +1141,9 @@ namespace VideoGrabber
             catch (Exception ex)
             {
                 oErrorLog.Write("StartDownloadBreak", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                Exception oException = new Exception(GetCultureSpecificResourceString("VideoDownload_ErrorOccured"));
+                DownloadErrorHandler(this, oException);
             }
         }
 
