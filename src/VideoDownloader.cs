@@ -586,6 +586,8 @@ namespace VideoGrabber
             catch (Exception ex)
             {
                 this.oErrorLog.Write("StartDownloadLiveStream", ex.Message);
+                this.m_DownloadState = enumDownloadState.ErrorOccured;
+                this.DownloadErrorHandler(this, ex);
             }
         }
         private void StartDownloadUstreamTv()
@@ -825,6 +827,8 @@ namespace VideoGrabber
             catch (Exception ex)
             {
                 this.oErrorLog.Write("StartDownloadUstreamTv", ex.Message);
+                this.m_DownloadState = enumDownloadState.ErrorOccured;
+                this.DownloadErrorHandler(this, ex);
             }
         }
     }
