@@ -547,7 +547,7 @@ namespace VideoGrabber
 
                                         gvDownloadList.Rows[gvDownloadList.RowCount - 1].Cells["Downloaded"].Value = string.Format("{0} MB", Program.GetMBFromBytes(nTotalReceivedSizeFromThreads));
 
-                                        if (nTotalReceivedSizeFromThreads > 0)
+                                        if (nTotalReceivedSizeFromThreads > 0 && oVD.FileSize > 0)
                                         {
                                             // Multiplying by 100 before the integer division keeps
                                             // partial sizes from truncating to 0. For example, 99
@@ -974,11 +974,13 @@ namespace VideoGrabber
                 // First make sure any download not started immediately after complete or cancell
                 foreach (VideoDownloader oVDPending in oDownloadDict.Values)
                 {
-                    // Any state other than these four counts toward the active limit, including
+                    // Any state other than these six counts toward the active limit, including
                     // Paused and ConvertVideo, so a running conversion keeps its slot.
                     if (oVDPending.DownloadState != VideoDownloader.enumDownloadState.Completed
                         && oVDPending.DownloadState != VideoDownloader.enumDownloadState.Pending
                         && oVDPending.DownloadState != VideoDownloader.enumDownloadState.Scheduled
+                        && oVDPending.DownloadState != VideoDownloader.enumDownloadState.Stopped
+                        && oVDPending.DownloadState != VideoDownloader.enumDownloadState.ConversionStopped
                         && oVDPending.DownloadState != VideoDownloader.enumDownloadState.ErrorOccured)
                     {
                         nCountDownloading++;
