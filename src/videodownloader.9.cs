@@ -126,7 +126,7 @@ namespace VideoGrabber
                             if (oJsonResponse != null)
                             {
                                 // The cast assumes the decoded JSON is an object. An array would
-                                // throw here and be caught by the outer handler, which only logs.
+                                // throw here and be caught by the outer handler, which reports it.
                                 Hashtable oData = (Hashtable)oJsonResponse;
 
                                 if (oData.Count > 0)
@@ -342,9 +342,14 @@ namespace VideoGrabber
             }
             catch (Exception exception)
             {
-                // Errors after the fetch are only logged. No error state or handler is raised
-                // here, so the UI is not told about the failure.
+                // Errors after the fetch are logged, reported and saved, so the UI is told about
+                // the failure.
                 oErrorLog.Write("StartDownloadEHow", exception.Message);
+
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, exception);
+
+                SaveDetail();
             }
         }
         /// <summary>
@@ -454,7 +459,7 @@ namespace VideoGrabber
                                 // Each element is re-serialized through Convert.ToString and
                                 // decoded again. This works only if that element is itself a JSON
                                 // string holding an array; otherwise the cast throws and the outer
-                                // catch ends the download silently.
+                                // catch ends the download with an error.
                                 ArrayList oDataInside = (ArrayList)cJson.JsonDecode(Convert.ToString(oData[iIndex]));
 
                                 for (int jIndex = 0; jIndex < oDataInside.Count; jIndex++)
@@ -536,14 +541,16 @@ namespace VideoGrabber
 
                 // The __NEXT_DATA__ page data is tried only when playbackData did not match at
                 // all. A match that decoded to nothing does not fall through to it.
+                bool bNextDataTried = false;
                 if (oMatch == null || string.IsNullOrEmpty(oMatch.Value))
                 {
                     sPattern = "<script[^<>]{1,}id=\"__NEXT_DATA__\".*?>(.*?)</script>";
 
                     oMatch = Regex.Match(strSource, sPattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                    bNextDataTried = true;
                 }
 
-                if (oMatch != null && !string.IsNullOrEmpty(oMatch.Value) && oMatch.Groups.Count > 1)
+                if (bNextDataTried && oMatch != null && !string.IsNullOrEmpty(oMatch.Value) && oMatch.Groups.Count > 1)
                 {
                     string sData = oMatch.Groups[1].Value;
 
@@ -723,7 +730,7 @@ namespace VideoGrabber
                                     }
 
                                     // A non-numeric height throws a FormatException here, which
-                                    // the outer catch only logs.
+                                    // the outer catch reports.
                                     int iHeight = Convert.ToInt32(sHeight);
                                     if (iHeight > Convert.ToInt32(sHighestResolution))
                                     {
@@ -914,9 +921,8 @@ namespace VideoGrabber
                 if (oMatchTitle != null && !string.IsNullOrEmpty(oMatchTitle.Value) && oMatchTitle.Groups.Count > 1)
                 {
                     sTitle = oMatchTitle.Groups[1].Value;
-                    // Undoes the ANSI decoding of the page, as in the eHow path. It is done again
-                    // below, so a title with non-ASCII characters goes through the round trip
-                    // twice.
+                    // Undoes the ANSI decoding of the page, as in the eHow path. The round trip
+                    // below is skipped for a title taken here, so it is done only once.
                     byte[] bytes = Encoding.Default.GetBytes(sTitle);
                     sTitle = Encoding.UTF8.GetString(bytes);
                     sTitle = DecodedUrl(sTitle);
@@ -933,8 +939,8 @@ namespace VideoGrabber
                     foreach (string sUrl in lUrl)
                     {
                         // These requests are not inside their own try. One failing embed URL
-                        // aborts the whole method through the outer catch, with no error state
-                        // raised.
+                        // aborts the whole method through the outer catch, which raises the
+                        // error state.
                         oWebRequest = (HttpWebRequest)WebRequest.Create(sUrl);
                         oWebRequest.UserAgent = "Mozilla/5.0";
 
@@ -1021,8 +1027,11 @@ namespace VideoGrabber
 
                 if (!string.IsNullOrEmpty(sTitle))
                 {
-                    byte[] bytes = Encoding.Default.GetBytes(sTitle);
-                    sTitle = Encoding.UTF8.GetString(bytes);
+                    if (oMatchTitle == null || string.IsNullOrEmpty(oMatchTitle.Value) || oMatchTitle.Groups.Count <= 1)
+                    {
+                        byte[] bytes = Encoding.Default.GetBytes(sTitle);
+                        sTitle = Encoding.UTF8.GetString(bytes);
+                    }
 
                     string sTemp = HttpUtility.HtmlDecode(sTitle);
                     m_VideoTitle = sTitle = sTemp;
@@ -1181,9 +1190,14 @@ namespace VideoGrabber
             }
             catch (Exception exception)
             {
-                // As in the eHow path, failures after the fetch are only logged and the UI is not
-                // told.
+                // As in the eHow path, failures after the fetch are logged, reported and saved so
+                // the UI is told.
                 oErrorLog.Write("StartDownloadImdb", exception.Message);
+
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, exception);
+
+                SaveDetail();
             }
         }
     }
