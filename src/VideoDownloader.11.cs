@@ -99,7 +99,7 @@ namespace VideoGrabber
                 {
                     // Each cast below assumes the JSON shape: objects as Hashtable and arrays as
                     // ArrayList. A different shape throws InvalidCastException, which the outer
-                    // catch only logs.
+                    // catch reports.
                     var result = cJson.JsonDecode(strSource);
 
                     if (result != null)
@@ -479,9 +479,12 @@ namespace VideoGrabber
             }
             catch (Exception ex)
             {
-                // Parsing failures are only logged. The state stays as it was, and no error event
-                // is raised.
+                // Parsing failures are logged, the state is set to ErrorOccured and the error
+                // event is raised.
                 oErrorLog.Write("StartDownloadBliptv", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
+                SaveDetail();
             }
         }
         #endregion
@@ -843,9 +846,12 @@ namespace VideoGrabber
             }
             catch (Exception ex)
             {
-                // Parsing failures are only logged. The state is left unchanged, and no error
+                // Parsing failures are logged, the state is set to ErrorOccured and the error
                 // event is raised.
                 oErrorLog.Write("StartDownloadBlinkx", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
+                SaveDetail();
             }
         }
         #endregion

@@ -102,7 +102,7 @@ namespace VideoGrabber
                     if (processedURL == null || string.IsNullOrEmpty(processedURL.Value))
                     {
                         // This throws UriFormatException if m_Videourl is not an absolute URL. The
-                        // catch below then only logs, and no error event is raised.
+                        // catch below then reports the error.
                         Uri uri = new Uri(m_Videourl);
                         string strHost = uri.Host;
                         bool bDic = false;
@@ -140,7 +140,7 @@ namespace VideoGrabber
                             if (objJson != null)
                             {
                                 // The top level is cast straight to Hashtable. A JSON array or
-                                // other value throws, and the catch below only logs it.
+                                // other value throws, and the catch below reports it.
                                 Hashtable htDic = (Hashtable)objJson;
                                 if (htDic.ContainsKey("video") && htDic["video"] != null && htDic["video"].GetType() == typeof(Hashtable))
                                 {
@@ -212,7 +212,7 @@ namespace VideoGrabber
                                             if (!string.IsNullOrEmpty(strHeight))
                                             {
                                                 // A non-numeric height makes Convert.ToInt32 throw.
-                                                // The catch then only logs, so one bad asset stops
+                                                // The catch then reports it, so one bad asset stops
                                                 // the whole method.
                                                 nHeight = System.Convert.ToInt32(strHeight);
                                             }
@@ -458,9 +458,12 @@ namespace VideoGrabber
             }
             catch (Exception ex)
             {
-                // Any exception is only logged. m_DownloadState is left unchanged, and no error
-                // event is raised from here.
+                // Any exception is logged, the state is set to ErrorOccured and the error event
+                // is raised.
                 oErrorLog.Write(@"StartDownloadIGN", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
+                SaveDetail();
             }
         }
 
@@ -718,8 +721,7 @@ namespace VideoGrabber
                         // With no resolver, external entities and DTDs named in the fetched XML
                         // are not downloaded.
                         xmlVideoa.XmlResolver = null;
-                        // Malformed XML throws XmlException. The catch then only logs, and no
-                        // error event is raised.
+                        // Malformed XML throws XmlException. The catch then reports the error.
                         xmlVideoa.LoadXml(strUrl2);
                         // Only the top-level videa_video element is read. Element and attribute
                         // names are compared in lower case.
@@ -979,9 +981,12 @@ namespace VideoGrabber
             }
             catch (Exception ex)
             {
-                // Any exception is only logged. The state is left unchanged, and no error event is
-                // raised.
+                // Any exception is logged, the state is set to ErrorOccured and the error event
+                // is raised.
                 oErrorLog.Write(@"StartDownloadVideahu", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
+                SaveDetail();
             }
         }
 

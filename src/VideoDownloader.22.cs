@@ -224,9 +224,12 @@ namespace VideoGrabber
             }
             catch (Exception ex)
             {
-                // Parse errors here are only logged; the state is not set to ErrorOccured and no
-                // error event is raised, so the job can stay in its earlier state.
+                // Parse errors here are logged, the state is set to ErrorOccured and the error
+                // event is raised.
                 oErrorLog.Write("StartDownloadBitchute", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
+                SaveDetail();
             }
         }
 
@@ -297,7 +300,7 @@ namespace VideoGrabber
                                 if (ht.ContainsKey("data") && ht["data"] != null)
                                 {
                                     // The casts assume data is a JSON array of objects; any other
-                                    // shape throws, and the outer catch only logs it.
+                                    // shape throws, and the outer catch reports it.
                                     ArrayList arrVideo = (ArrayList)ht["data"];
                                     for (int arr = 0; arr < arrVideo.Count; arr++)
                                     {
@@ -427,9 +430,11 @@ namespace VideoGrabber
             }
             catch (Exception ex)
             {
-                // As in the Bitchute path, a parse failure is only logged and leaves the download
-                // state unchanged.
+                // As in the Bitchute path, a parse failure is logged and reported as an error.
                 oErrorLog.Write("StartDownloadRutv", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
+                SaveDetail();
             }
         }
 

@@ -19,8 +19,8 @@ namespace VideoGrabber
     {
         /// <summary>
         /// Resolves a Vimeo page to a list of MP4 files, picks one by the requested quality, names
-        /// the output file and starts the download. Every failure path either reports through
-        /// DownloadErrorHandler or is only logged, depending on which try block it is in.
+        /// the output file and starts the download. Every failure path reports through
+        /// DownloadErrorHandler.
         /// </summary>
         private void StartDownloadVimeo()
         {

@@ -16,7 +16,7 @@ namespace VideoGrabber
         /// <summary>
         /// Resolves a page URL to one or more stream URLs, then starts either a single-file
         /// download or the multipart download. Every failure path sets ErrorOccured and raises
-        /// DownloadErrorHandler, except exceptions caught by the last catch, which are only logged.
+        /// DownloadErrorHandler.
         /// </summary>
         private void StartDownloadMetacafe()
         {
@@ -369,6 +369,9 @@ namespace VideoGrabber
             catch (Exception oException)
             {
                 oErrorLog.Write("StartDownloadMetacafe", oException.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, oException);
+                SaveDetail();
             }
         }
 

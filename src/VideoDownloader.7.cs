@@ -870,10 +870,19 @@ namespace VideoGrabber
                     DownloadStartedHandler(this, sTitle, m_ImagePath);
                     Start();
                 }
+                else
+                {
+                    m_DownloadState = enumDownloadState.ErrorOccured;
+                    Exception oException = new Exception(GetCultureSpecificResourceString("VideoDownload_ErrorOccured"));
+                    DownloadErrorHandler(this, oException);
+                }
             }
             catch (Exception ex)
             {
                 oErrorLog.Write("StartDownloadFacebook", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
+                SaveDetail();
             }
         }
     }

@@ -142,6 +142,9 @@ namespace VideoGrabber
             catch (Exception ex)
             {
                 oErrorLog.Write("StartDownloadWorldFloat", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
+                SaveDetail();
             }
         }
 
@@ -265,6 +268,9 @@ namespace VideoGrabber
             catch (Exception ex)
             {
                 oErrorLog.Write("StartDownloadZeroDollar", ex.Message);
+                m_DownloadState = enumDownloadState.ErrorOccured;
+                DownloadErrorHandler(this, ex);
+                SaveDetail();
             }
         }
 
