@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Threading;
@@ -19,7 +20,7 @@ namespace VideoGrabber.Tests
         private readonly LocalServer oServer = new LocalServer();
         private readonly ManualResetEvent oComplete = new ManualResetEvent(false);
         private Exception oErrorSeen;
-        private string sId;
+        private readonly List<string> lstIds = new List<string>();
 
         public DownloadDispatchTests()
         {
@@ -31,9 +32,9 @@ namespace VideoGrabber.Tests
             oServer.Dispose();
             using (RegistryKey oKey = Registry.CurrentUser.OpenSubKey(Program.sRegistryLocation + "\\DownloadList", true))
             {
-                if (oKey != null && sId != null)
+                foreach (string sId in lstIds)
                 {
-                    oKey.DeleteValue(sId, false);
+                    oKey?.DeleteValue(sId, false);
                 }
             }
             try { Directory.Delete(sDir, true); } catch { }
@@ -49,7 +50,7 @@ namespace VideoGrabber.Tests
 
             // As frmMain.4.cs DownloadFileFromUrl sets one up.
             VideoDownloader oVD = new VideoDownloader();
-            sId = oVD.Id = Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + "-" + DateTime.Now.Millisecond;
+            lstIds.Add(oVD.Id = Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + "-" + DateTime.Now.Millisecond);
             oVD.Videourl = oVD.VideoTitle = sPage;
             oVD.Location = sDir;
             oVD.Quality = "Best Available";
@@ -65,6 +66,59 @@ namespace VideoGrabber.Tests
             Assert.Equal(Path.Combine(sDir, "Local Clip_large.mp4"), oVD.FileName);
             Assert.Equal(oBody, File.ReadAllBytes(oVD.FileName));
             Assert.Equal("Local Clip", oVD.VideoTitle);
+        }
+
+        /// <summary>
+        /// A site's URL, fetched through the proxy setting from the local server, as frmMain sets
+        /// up a download with the proxy turned on.
+        /// </summary>
+        private VideoDownloader ProxiedDownload(string sSiteUrl)
+        {
+            VideoDownloader oVD = new VideoDownloader();
+            lstIds.Add(oVD.Id = Guid.NewGuid().ToString());
+            oVD.Videourl = oVD.VideoTitle = sSiteUrl;
+            oVD.Location = sDir;
+            oVD.Quality = "Best Available";
+            oVD.Resume = false;
+            oVD.UseProxy = true;
+            oVD.Address = "127.0.0.1";
+            oVD.Port = oServer.Port;
+            oVD.DownloadState = VideoDownloader.enumDownloadState.Downloading;
+            return oVD;
+        }
+
+        [Fact]
+        public void VeohPage_DownloadsTheVideoInItsQuotedDetails()
+        {
+            byte[] oBody = LocalServer.MakeBody(150000, 5);
+            oServer.Add("/media/v1.mp4", oBody, "video/mp4");
+            oServer.Add("/watch/v1", "<html><head><meta name=\"title\" content=\"Veoh Clip\"></head><body><script>\n"
+                + "__watch.videoDetailsJSON = '{\"previewUrl\":\"http://www.veoh.com/media/v1.mp4\"}';\n</script></body></html>");
+
+            VideoDownloader oVD = ProxiedDownload("http://www.veoh.com/watch/v1");
+            oVD.Complete += (s, e) => oComplete.Set();
+            oVD.DownloadError += (s, ex) => { oErrorSeen = ex; oComplete.Set(); };
+            oVD.DownloadVideo();
+
+            Assert.True(oComplete.WaitOne(TimeSpan.FromSeconds(60)), "no Complete");
+            Assert.Null(oErrorSeen);
+            Assert.Equal(Path.Combine(sDir, "Veoh Clip_medium.mp4"), oVD.FileName);
+            Assert.Equal(oBody, File.ReadAllBytes(oVD.FileName));
+        }
+
+        [Theory]
+        [InlineData("{\"Post\": {\"title\": \"No media\"}}")]
+        [InlineData("[\"not an object\"]")]
+        public void SitePageWithoutAUsableVideo_EndsInADownloadError(string sPage)
+        {
+            oServer.Add("/clip", sPage, "application/json");
+
+            VideoDownloader oVD = ProxiedDownload("http://blip.tv/clip");
+            oVD.DownloadError += (s, ex) => { oErrorSeen = ex; oComplete.Set(); };
+            oVD.DownloadVideo();
+
+            Assert.True(oComplete.WaitOne(TimeSpan.FromSeconds(30)), "the download neither started nor failed");
+            Assert.Equal(VideoDownloader.enumDownloadState.ErrorOccured, oVD.DownloadState);
         }
 
         [Fact]

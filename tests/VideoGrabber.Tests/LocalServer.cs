@@ -25,7 +25,8 @@ namespace VideoGrabber.Tests
             oProbe.Start();
             Port = ((IPEndPoint)oProbe.LocalEndpoint).Port;
             oProbe.Stop();
-            oListener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
+            // Any host name: a download sent through the proxy setting asks for the site's own URL.
+            oListener.Prefixes.Add("http://*:" + Port + "/");
             oListener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
         }
