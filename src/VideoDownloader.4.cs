@@ -549,37 +549,37 @@ namespace VideoGrabber
                                                             // is what gets bucketed here, so
                                                             // "resolution=1280x720" gives 720, which lands in
                                                             // "hd720" because 720 > 540 but not > 720.
-                                                            int m_intWidth = Convert.ToInt32(iResolution);
+                                                            int nHeight = Convert.ToInt32(iResolution);
                                                             string sMp4Res = string.Empty;
-                                                            if (m_intWidth > 2160)
+                                                            if (nHeight > 2160)
                                                             {
                                                                 sMp4Res = "8k";
                                                             }
-                                                            else if (m_intWidth > 1440)
+                                                            else if (nHeight > 1440)
                                                             {
                                                                 sMp4Res = "4k";
                                                             }
-                                                            else if (m_intWidth > 1080)
+                                                            else if (nHeight > 1080)
                                                             {
                                                                 sMp4Res = "highres";
                                                             }
-                                                            else if (m_intWidth > 720)
+                                                            else if (nHeight > 720)
                                                             {
                                                                 sMp4Res = "hd1080";
                                                             }
-                                                            else if (m_intWidth > 540)
+                                                            else if (nHeight > 540)
                                                             {
                                                                 sMp4Res = "hd720";
                                                             }
-                                                            else if (m_intWidth > 360)
+                                                            else if (nHeight > 360)
                                                             {
                                                                 sMp4Res = "large";
                                                             }
-                                                            else if (m_intWidth > 240)
+                                                            else if (nHeight > 240)
                                                             {
                                                                 sMp4Res = "medium";
                                                             }
-                                                            else if (m_intWidth > 0)
+                                                            else if (nHeight > 0)
                                                             {
                                                                 sMp4Res = "small";
                                                             }

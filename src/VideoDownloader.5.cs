@@ -7,7 +7,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Collections;
 using System.Timers;
-using System.Text.RegularExpressions;
 
 namespace VideoGrabber
 {

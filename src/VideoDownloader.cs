@@ -64,7 +64,7 @@ namespace VideoGrabber
                 string pageTitle = string.Empty;
                 string sFileName = string.Empty;
                 string sAfterDecoded = string.Empty;
-                string sYoutubeVideoId = string.Empty;
+                string sChannelOrVideoId = string.Empty;
                 // A "videos/<id>" URL means a recorded video. Otherwise the first path part after
                 // the host is taken as a channel name, and the page is treated as live.
                 string pattern = "videos/(.*?)($|\\?|/)";
@@ -73,8 +73,8 @@ namespace VideoGrabber
                 {
                     if (matcheslive.Groups.Count > 1)
                     {
-                        sYoutubeVideoId = matcheslive.Groups[1].Value;
-                        if (!string.IsNullOrEmpty(sYoutubeVideoId))
+                        sChannelOrVideoId = matcheslive.Groups[1].Value;
+                        if (!string.IsNullOrEmpty(sChannelOrVideoId))
                         {
                             // Only a non-empty id switches to the recorded flow. An empty capture
                             // stays on the live path.
@@ -90,7 +90,7 @@ namespace VideoGrabber
                     {
                         if (matcheslive.Groups.Count > 1)
                         {
-                            sYoutubeVideoId = matcheslive.Groups[1].Value;
+                            sChannelOrVideoId = matcheslive.Groups[1].Value;
                         }
                     }
                 }
@@ -160,7 +160,7 @@ namespace VideoGrabber
 
                 if (m_IsLiveStream)
                 {
-                    string sAccessTokenUrl = string.Format("https://api.twitch.tv/api/channels/{0}/access_token?adblock=false&need_https=true&platform=web&player_type=site", sYoutubeVideoId);
+                    string sAccessTokenUrl = string.Format("https://api.twitch.tv/api/channels/{0}/access_token?adblock=false&need_https=true&platform=web&player_type=site", sChannelOrVideoId);
                     string sRawText = GetStringFromUrlTwitch(sAccessTokenUrl);
                     if (!string.IsNullOrEmpty(sRawText))
                     {
@@ -174,18 +174,16 @@ namespace VideoGrabber
                             System.Collections.Hashtable token = (System.Collections.Hashtable)jsonObject;
                             if (token.ContainsKey("token") && token["token"] != null)
                             {
-                                string s1 = Convert.ToString(token["token"]);
+                                string sToken = Convert.ToString(token["token"]);
                                 if (token.ContainsKey("sig") && token["sig"] != null)
                                 {
-                                    string s2 = Convert.ToString(token["sig"]);
+                                    string sSig = Convert.ToString(token["sig"]);
                                     // Only the token is URL-encoded. The signature goes into the
                                     // query as it is.
-                                    string s3 = System.Web.HttpUtility.UrlEncode(s1);
-                                    string s4 = "allow_source=true&allow_spectre=true&player_backend=html5&p=1865833&expgroup=&baking_bread=false";
-                                    string s5 = s3;
-                                    string s6 = s4;
-                                    string s = string.Format("sig={0}&{1}", s2, s6);
-                                    string sM3u8Url = string.Format("https://usher.ttvnw.net/api/channel/hls/{0}.m3u8?token={1}&{2}", sYoutubeVideoId, s5, s);
+                                    string sEncodedToken = System.Web.HttpUtility.UrlEncode(sToken);
+                                    string sPlayerParams = "allow_source=true&allow_spectre=true&player_backend=html5&p=1865833&expgroup=&baking_bread=false";
+                                    string sQuery = string.Format("sig={0}&{1}", sSig, sPlayerParams);
+                                    string sM3u8Url = string.Format("https://usher.ttvnw.net/api/channel/hls/{0}.m3u8?token={1}&{2}", sChannelOrVideoId, sEncodedToken, sQuery);
 
                                     string result = GetStringFromUrlTwitch(sM3u8Url);
                                     if (!string.IsNullOrEmpty(result))
@@ -380,7 +378,7 @@ namespace VideoGrabber
                 }
                 else
                 {
-                    string sAccessTokenUrl = string.Format("https://api.twitch.tv/api/vods/{0}/access_token?adblock=false&need_https=true&platform=web&player_type=site", sYoutubeVideoId);
+                    string sAccessTokenUrl = string.Format("https://api.twitch.tv/api/vods/{0}/access_token?adblock=false&need_https=true&platform=web&player_type=site", sChannelOrVideoId);
                     string sRawText = GetStringFromUrlTwitch(sAccessTokenUrl);
                     if (!string.IsNullOrEmpty(sRawText))
                     {
@@ -395,16 +393,14 @@ namespace VideoGrabber
                             System.Collections.Hashtable token = (System.Collections.Hashtable)jsonObject;
                             if (token.ContainsKey("token") && token["token"] != null)
                             {
-                                string s1 = Convert.ToString(token["token"]);
+                                string sToken = Convert.ToString(token["token"]);
                                 if (token.ContainsKey("sig") && token["sig"] != null)
                                 {
-                                    string s2 = Convert.ToString(token["sig"]);
-                                    string s3 = System.Web.HttpUtility.UrlEncode(s1);
-                                    string s4 = "allow_source=true&allow_spectre=true&player_backend=html5&p=7392231&baking_bread=false";
-                                    string s5 = s3;
-                                    string s6 = s4;
-                                    string s = string.Format("nauthsig={0}&{1}", s2, s6);
-                                    string sM3u8Url = string.Format("https://usher.ttvnw.net/vod/{0}.m3u8?nauth={1}&{2}", sYoutubeVideoId, s5, s);
+                                    string sSig = Convert.ToString(token["sig"]);
+                                    string sEncodedToken = System.Web.HttpUtility.UrlEncode(sToken);
+                                    string sPlayerParams = "allow_source=true&allow_spectre=true&player_backend=html5&p=7392231&baking_bread=false";
+                                    string sQuery = string.Format("nauthsig={0}&{1}", sSig, sPlayerParams);
+                                    string sM3u8Url = string.Format("https://usher.ttvnw.net/vod/{0}.m3u8?nauth={1}&{2}", sChannelOrVideoId, sEncodedToken, sQuery);
 
                                     string result = GetStringFromUrlTwitch(sM3u8Url);
                                     if (!string.IsNullOrEmpty(result))
