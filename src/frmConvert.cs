@@ -157,8 +157,8 @@ namespace VideoGrabber
                     return;
                 }
 
-                // The flags follow frmMain.4.cs: "same as original" keeps the format, and the
-                // first resolution with another format keeps the size.
+                // The flags follow frmMain.DownloaderEvents.cs: "same as original" keeps the
+                // format, and the first resolution with another format keeps the size.
                 eConversonFormat oConversionEnum = oFormats[Math.Max(0, cmbFormat.SelectedIndex)];
                 bool bDoNotChangeFormat = oConversionEnum == eConversonFormat.eSame;
                 bool bDoNotChangeResolution = cmbResolution.SelectedIndex == 0 && oConversionEnum != eConversonFormat.eSame;

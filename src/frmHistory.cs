@@ -83,7 +83,7 @@ namespace VideoGrabber
 
         #region Methods
         /// <summary>
-        /// Reads the saved list the way frmMain.5.cs LoadCurrentList does and keeps the history
+        /// Reads the saved list the way frmMain's LoadCurrentList does and keeps the history
         /// entries, newest first, trimmed to Program.nMaxHistoryCount.
         /// </summary>
         private List<VideoDownloader> LoadHistory()

@@ -26,7 +26,7 @@ namespace VideoGrabber
         public string sSelectedQuality = string.Empty;
 
         /// <summary>
-        /// Display text to the quality name used by the downloads (frmMain.4.cs).
+        /// Display text to the quality name used by the downloads (frmMain.DownloaderEvents.cs).
         /// </summary>
         private Dictionary<string, string> oQualityNames = new Dictionary<string, string>();
         #endregion

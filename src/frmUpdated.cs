@@ -6,7 +6,7 @@ using VideoGrabber.Properties;
 namespace VideoGrabber
 {
     /// <summary>
-    /// Notice shown once after the program was updated (frmMain.7.cs tmrUpdated_Tick), naming the
+    /// Notice shown once after the program was updated (frmMain's tmrUpdated_Tick), naming the
     /// version now running.
     /// </summary>
     public class frmUpdated : Form

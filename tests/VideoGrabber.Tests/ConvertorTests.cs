@@ -53,7 +53,7 @@ namespace VideoGrabber.Tests
             return Run("ffprobe", "-v error -show_entries stream=codec_name,codec_type,width,height -of csv=p=0 \"" + sFile + "\"").Trim();
         }
 
-        // As frmMain.4.cs builds it: the resolution is the combo's text, and index 0 (same as
+        // As frmMain builds it: the resolution is the combo's text, and index 0 (same as
         // original) with a real format means the size is kept.
         private cVideoConvertor NewConvertor(eConversonFormat oFormat, string sResolution, bool bDoNotChangeResolution,
             List<ProgressEventArgs> lstEvents, ManualResetEvent oExited)

@@ -48,7 +48,7 @@ namespace VideoGrabber.Tests
             string sPage = oServer.Add("/show/page.html",
                 "<html><head><title>Local Clip</title></head>\n<body>\n<video src=\"clip.mp4\" controls></video>\n</body></html>");
 
-            // As frmMain.4.cs DownloadFileFromUrl sets one up.
+            // As frmMain's DownloadFileFromUrl sets one up.
             VideoDownloader oVD = new VideoDownloader();
             lstIds.Add(oVD.Id = Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + "-" + DateTime.Now.Millisecond);
             oVD.Videourl = oVD.VideoTitle = sPage;

@@ -45,7 +45,7 @@ namespace VideoGrabber.Tests
             try { Directory.Delete(sDir, true); } catch { }
         }
 
-        // As frmMain.4.cs DownloadFileFromUrl sets one up.
+        // As frmMain's DownloadFileFromUrl sets one up.
         private VideoDownloader NewDownloader(string sUrl)
         {
             VideoDownloader oVD = new VideoDownloader();
@@ -93,7 +93,7 @@ namespace VideoGrabber.Tests
             oServer.nDelayPerChunkMs = 5;
             string sFile = Path.Combine(sDir, "part_large.mp4");
 
-            // A file entry as frmMain.4.cs queues one from CheckForMoreFiles: no Videourl.
+            // A file entry as frmMain queues one from CheckForMoreFiles: no Videourl.
             VideoDownloader oVD = NewDownloader(sUrl);
             oVD.Videourl = string.Empty;
             oVD.DownloadUrl = sUrl;
@@ -154,7 +154,7 @@ namespace VideoGrabber.Tests
             oVD.lstThreadStateInfo.Add(new ThreadStateInfo { sPartFilePath = Path.Combine(sDir, "p|1"), nStartpoint = 5, nEndpoint = 99, nReceivedSize = 7, bCompleted = true });
             oVD.SaveDetail();
 
-            // The reading side of frmMain.5.cs LoadCurrentList.
+            // The reading side of frmMain's LoadCurrentList.
             byte[] oData;
             using (RegistryKey oKey = Registry.CurrentUser.OpenSubKey(Program.sRegistryLocation + "\\DownloadList", true))
             {
