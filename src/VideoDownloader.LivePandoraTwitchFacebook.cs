@@ -825,22 +825,12 @@ namespace VideoGrabber
                     // a listener, an error is reported and the download does not start.
                     if (string.IsNullOrEmpty(sDownloadUrl))
                     {
-                        if (QualityNotAvailable != null)
+                        if (QualityNotAvailable != null && oTable != null && oTable.Rows.Count > 0)
                         {
-                            if (oTable != null && oTable.Rows.Count > 0)
-                            {
-                                QualityNotAvailableHandler(this, oTable, ref m_QualityWithoutSpace);
+                            QualityNotAvailableHandler(this, oTable, ref m_QualityWithoutSpace);
 
-                                m_QualityWithoutSpace = System.Text.RegularExpressions.Regex.Replace(m_QualityWithoutSpace, "[ ]", "");
-                                sDownloadUrl = GetDownloadUrl(oTable, m_QualityWithoutSpace, ref sExt);
-                            }
-                            else
-                            {
-                                m_DownloadState = enumDownloadState.ErrorOccured;
-                                Exception oException = new Exception(GetCultureSpecificResourceString("VideoDownload_ErrorOccured"));
-                                DownloadErrorHandler(this, oException);
-                                return;
-                            }
+                            m_QualityWithoutSpace = System.Text.RegularExpressions.Regex.Replace(m_QualityWithoutSpace, "[ ]", "");
+                            sDownloadUrl = GetDownloadUrl(oTable, m_QualityWithoutSpace, ref sExt);
                         }
                         else
                         {

@@ -911,22 +911,11 @@ namespace VideoGrabber
                     // reported instead.
                     if (string.IsNullOrEmpty(sMabUrl))
                     {
-                        if (QualityNotAvailable != null)
+                        if (QualityNotAvailable != null && oTable != null && oTable.Rows.Count > 0)
                         {
-                            if (oTable != null && oTable.Rows.Count > 0)
-                            {
-                                QualityNotAvailableHandler(this, oTable, ref m_QualityWithoutSpace);
-                                m_QualityWithoutSpace = System.Text.RegularExpressions.Regex.Replace(m_QualityWithoutSpace, "[ ]", "");
-                                sMabUrl = GetDownloadUrl(oTable, m_QualityWithoutSpace, ref stype);
-                            }
-                            else
-                            {
-                                m_DownloadState = enumDownloadState.ErrorOccured;
-                                Exception oAgain = new Exception(GetCultureSpecificResourceString("VideoDownload_ErrorOccured"));
-                                DownloadErrorHandler(this, oAgain);
-                                SaveDetail();
-                                return;
-                            }
+                            QualityNotAvailableHandler(this, oTable, ref m_QualityWithoutSpace);
+                            m_QualityWithoutSpace = System.Text.RegularExpressions.Regex.Replace(m_QualityWithoutSpace, "[ ]", "");
+                            sMabUrl = GetDownloadUrl(oTable, m_QualityWithoutSpace, ref stype);
                         }
                         else
                         {
