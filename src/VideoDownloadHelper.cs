@@ -481,7 +481,8 @@ namespace VideoGrabber
         /// <summary>
         /// Runs the tool in simulate mode with the stored credentials and blocks until it exits. It
         /// returns true only if an output line showed a cookie check. m_TitleFetchonly is cleared
-        /// afterwards, so a download run by this helper later is read as a download.
+        /// afterwards, so a download run by this helper later is read as a download, and the
+        /// title is what it was before, as the simulate run prints log lines and no title.
         /// </summary>
         public bool TryLogin(String sVideoId, String sdlpath)
         {
@@ -491,6 +492,7 @@ namespace VideoGrabber
             {
 
                 String sparams = string.Empty;
+                String sTitleBeforeLogin = m_VideoTitle;
                 m_TitleFetchonly = true;
 
                 String sVideoAppendText = "-Downloaded by Teldato";
@@ -501,6 +503,7 @@ namespace VideoGrabber
                 sparams = String.Format(" --no-part --no-mtime --restrict-filenames --simulate -u {2} -p {3} -o \"{1}%(title)s{4}.%(ext)s\" {0}", QuoteArgument(sVideoId), m_DownloadLocation, QuoteArgument(m_UserId), QuoteArgument(m_UserPass), sVideoAppendText);
                 LaunchHelper(sdlpath, sparams);
                 m_TitleFetchonly = false;
+                m_VideoTitle = sTitleBeforeLogin;
 
             }
             catch (Exception oEx)
@@ -1175,12 +1178,17 @@ namespace VideoGrabber
         /// <summary>
         /// Runs the tool and blocks until it exits. Output lines are handled on a background thread
         /// by oProcess_OutputDataReceived, and m_Process points to this run so TerminateProcess can
-        /// kill it. Standard error is not redirected.
+        /// kill it. Standard error is not redirected. Once the download is paused or stopped, only
+        /// a title fetch or login still runs, so a stop during the title fetch starts no download.
         /// </summary>
         private void LaunchHelper(String sdlpath, String sParams)
         {
             try
             {
+                if ((m_VideoPaused || m_VideoStopped) && !m_TitleFetchonly)
+                {
+                    return;
+                }
                 ProcessStartInfo psi = new ProcessStartInfo(sdlpath);
                 psi.Arguments = sParams;
                 psi.CreateNoWindow = true;

@@ -729,10 +729,14 @@ namespace VideoGrabber
                                                         string name5 = childNode5.Name;
                                                         if (!string.IsNullOrEmpty(name5))
                                                             name5 = name5.ToLower();
-                                                        // Only SegmentTemplate children are read for video.
-                                                        // BaseURL is never read, so Url stays empty in these
-                                                        // rows.
-                                                        if (name5 == "segmenttemplate")
+                                                        // BaseURL gives the URL, as in the other manifest
+                                                        // parser, and SegmentTemplate children the segments.
+                                                        if (name5 == "baseurl")
+                                                        {
+                                                            if (childNode5.ChildNodes.Count > 0)
+                                                                Url = childNode5.ChildNodes[0].Value;
+                                                        }
+                                                        else if (name5 == "segmenttemplate")
                                                         {
                                                             Dictionary<int, string> dictionary = new Dictionary<int, string>();
                                                             foreach (XmlNode childNode6 in childNode5.ChildNodes)
@@ -767,8 +771,7 @@ namespace VideoGrabber
                                                                 this.oDashmpdSegments.Add(key, dictionary);
                                                         }
                                                     }
-                                                    // Same row layout as the other manifest parser, with
-                                                    // an empty URL column.
+                                                    // Same row layout as the other manifest parser.
                                                     this.oDashmpdTable.Rows.Add(Url, matchedValue, str5, this.oResolutionValue[str5], key, int32_2);
                                                 }
                                                 else

@@ -241,7 +241,13 @@ namespace VideoGrabber
                 }
                 else
                 {
+                    // Without new parts, a resume's earlier output goes back to its place.
                     bMergingCompleted = true;
+                    if (!string.IsNullOrEmpty(sTextForCombineWithOld))
+                    {
+                        sTextForCombineWithOld = string.Empty;
+                        sDownloadFileName = Path.Combine(sTempFolder, Path.GetFileName(m_FileName));
+                    }
                 }
                 // The earlier output is joined with the fresh merge only after the first merge
                 // succeeds. bMergingCompleted is cleared so the second merge must set it again
@@ -510,97 +516,111 @@ namespace VideoGrabber
                     if (m_Stop | bError)
                         break;
 
-                    oVideoUrlsTemp.Clear();
-                    iCurrentSequence = iMaxSequence + 1;
-                    // A live playlist is fetched again for each new batch. An empty response is
-                    // treated as an error rather than as the end of the stream.
-                    string sContentFullUrl = GetStringFromUrlTwitch(URL);
-
-                    if (string.IsNullOrEmpty(sContentFullUrl))
+                    try
                     {
-                        bError = true;
-                        break;
-                    }
+                        oVideoUrlsTemp.Clear();
+                        iCurrentSequence = iMaxSequence + 1;
+                        // A live playlist is fetched again for each new batch. An empty response is
+                        // treated as an error rather than as the end of the stream.
+                        string sContentFullUrl = GetStringFromUrlTwitch(URL);
 
-                    string sBaseAddress = URL.Substring(0, URL.LastIndexOf("/"));
-                    string[] sLines = sContentFullUrl.Split(new string[] { "\n" }, StringSplitOptions.None);
-
-                    int iSequenceFromContent = iMaxSequence + 1;
-                    for (int i = 0; i < sLines.Length; i++)
-                    {
-                        if (m_Cancel | m_Pause)
+                        if (string.IsNullOrEmpty(sContentFullUrl))
                         {
-                            m_Stop = true;
+                            bError = true;
+                            break;
                         }
 
-                        if (m_Stop)
-                            break;
+                        string sBaseAddress = URL.Substring(0, URL.LastIndexOf("/"));
+                        string[] sLines = sContentFullUrl.Split(new string[] { "\n" }, StringSplitOptions.None);
 
-                        string s = sLines[i];
-                        if (!string.IsNullOrEmpty(s))
+                        int iSequenceFromContent = iMaxSequence + 1;
+                        for (int i = 0; i < sLines.Length; i++)
                         {
-                            s = s.ToLower();
-                            if (s.StartsWith("#extinf"))
+                            if (m_Cancel | m_Pause)
                             {
-                                // In the playlist, the line after an #EXTINF tag holds the segment
-                                // URI. Skipping ahead here stops the loop from reading that URI
-                                // again as a tag. If the tag is the last line, reading sLines[i]
-                                // throws, and the outer catch reports it as an error.
-                                i += 1;
-                                string sLineUrl = sLines[i];
-                                string sLineUrlTemp = sLineUrl;
-                                string sLineUrlFinal = sLineUrl;
-                                // When bUseBaseUrl is set, relative URIs are resolved against the
-                                // playlist URL up to its last slash. Absolute ones, found by a
-                                // case-insensitive "http" prefix, are kept as they are.
-                                if (bUseBaseUrl)
+                                m_Stop = true;
+                            }
+
+                            if (m_Stop)
+                                break;
+
+                            string s = sLines[i];
+                            if (!string.IsNullOrEmpty(s))
+                            {
+                                s = s.ToLower();
+                                if (s.StartsWith("#extinf"))
                                 {
-                                    if (!string.IsNullOrEmpty(sLineUrlTemp))
+                                    // In the playlist, the line after an #EXTINF tag holds the
+                                    // segment URI. Skipping ahead here stops the loop from reading
+                                    // that URI again as a tag. If the tag is the last line, reading
+                                    // sLines[i] throws, and the catch below ends the run as an
+                                    // error.
+                                    i += 1;
+                                    string sLineUrl = sLines[i];
+                                    string sLineUrlTemp = sLineUrl;
+                                    string sLineUrlFinal = sLineUrl;
+                                    // When bUseBaseUrl is set, relative URIs are resolved against the
+                                    // playlist URL up to its last slash. Absolute ones, found by a
+                                    // case-insensitive "http" prefix, are kept as they are.
+                                    if (bUseBaseUrl)
                                     {
-                                        sLineUrlTemp = sLineUrlTemp.ToLower();
-                                        if (sLineUrlTemp.StartsWith("http"))
+                                        if (!string.IsNullOrEmpty(sLineUrlTemp))
                                         {
-                                            sLineUrlFinal = sLineUrl;
-                                        }
-                                        else
-                                        {
-                                            sLineUrlFinal = sBaseAddress + "/" + sLineUrl;
+                                            sLineUrlTemp = sLineUrlTemp.ToLower();
+                                            if (sLineUrlTemp.StartsWith("http"))
+                                            {
+                                                sLineUrlFinal = sLineUrl;
+                                            }
+                                            else
+                                            {
+                                                sLineUrlFinal = sBaseAddress + "/" + sLineUrl;
+                                            }
                                         }
                                     }
-                                }
-                                string sPatternForSequence = "sq/(.*?)/";
-                                if (bUseSequencePattern)
-                                {
-                                    sPatternForSequence = sSequencePattern;
-                                }
-                                // The sequence number is taken from the raw URI, not the resolved
-                                // one. It is tried first with the "sq/<n>/" or configured pattern,
-                                // then with "segment<n>". If neither matches, the counter simply
-                                // continues from the previous entry.
-                                Match oMatch = Regex.Match(sLineUrl, sPatternForSequence, RegexOptions.IgnoreCase);
+                                    string sPatternForSequence = "sq/(.*?)/";
+                                    if (bUseSequencePattern)
+                                    {
+                                        sPatternForSequence = sSequencePattern;
+                                    }
+                                    // The sequence number is taken from the raw URI, not the resolved
+                                    // one. It is tried first with the "sq/<n>/" or configured pattern,
+                                    // then with "segment<n>". If neither matches, the counter simply
+                                    // continues from the previous entry.
+                                    Match oMatch = Regex.Match(sLineUrl, sPatternForSequence, RegexOptions.IgnoreCase);
 
-                                if (oMatch == null || string.IsNullOrEmpty(oMatch.Value))
-                                {
-                                    sPatternForSequence = @"segment([0-9]{1,})";
-                                    oMatch = Regex.Match(sLineUrl, sPatternForSequence, RegexOptions.IgnoreCase);
+                                    if (oMatch == null || string.IsNullOrEmpty(oMatch.Value))
+                                    {
+                                        sPatternForSequence = @"segment([0-9]{1,})";
+                                        oMatch = Regex.Match(sLineUrl, sPatternForSequence, RegexOptions.IgnoreCase);
+                                    }
+                                    if (oMatch != null && !string.IsNullOrEmpty(oMatch.Value) && oMatch.Groups.Count > 1)
+                                    {
+                                        // Convert.ToInt32 throws on a non-numeric capture, and the
+                                        // catch below ends the run as an error.
+                                        iSequenceFromContent = Convert.ToInt32(oMatch.Groups[1].Value);
+                                    }
+                                    // Dictionary.Add throws if the same sequence number shows up
+                                    // twice in one refresh, and the catch below ends the run as an
+                                    // error.
+                                    oVideoUrlsTemp.Add(iSequenceFromContent, sLineUrlFinal);
+                                    iSequenceFromContent = iSequenceFromContent + 1;
+                                    // iMaxSequence ends at the last segment listed. The next refresh
+                                    // therefore starts one past that number, so segments already
+                                    // fetched in earlier batches are skipped unless the playlist
+                                    // numbers them higher.
+                                    iMaxSequence = iSequenceFromContent - 1;
                                 }
-                                if (oMatch != null && !string.IsNullOrEmpty(oMatch.Value) && oMatch.Groups.Count > 1)
-                                {
-                                    // Convert.ToInt32 throws on a non-numeric capture, and the
-                                    // outer catch turns that into an error for the whole run.
-                                    iSequenceFromContent = Convert.ToInt32(oMatch.Groups[1].Value);
-                                }
-                                // Dictionary.Add throws if the same sequence number shows up twice
-                                // in one refresh.
-                                oVideoUrlsTemp.Add(iSequenceFromContent, sLineUrlFinal);
-                                iSequenceFromContent = iSequenceFromContent + 1;
-                                // iMaxSequence ends at the last segment listed. The next refresh
-                                // therefore starts one past that number, so segments already
-                                // fetched in earlier batches are skipped unless the playlist
-                                // numbers them higher.
-                                iMaxSequence = iSequenceFromContent - 1;
                             }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        // A refresh that cannot be read ends the run as an error. The parts
+                        // fetched so far are still merged below.
+                        oErrorLog.Write("DoWorkMultipartVideoLiveTwitch|Refresh", ex.Message);
+                        oErrorObj = ex;
+                        bError = true;
+                        break;
                     }
                 }
 
@@ -610,7 +630,13 @@ namespace VideoGrabber
                 }
                 else
                 {
+                    // Without new parts, a resume's earlier output goes back to its place.
                     bMergingCompleted = true;
+                    if (!string.IsNullOrEmpty(sTextForCombineWithOld))
+                    {
+                        sTextForCombineWithOld = string.Empty;
+                        sDownloadFileName = Path.Combine(sTempFolder, Path.GetFileName(m_FileName));
+                    }
                 }
                 if (bMergingCompleted && m_Resume && !string.IsNullOrEmpty(sTextForCombineWithOld))
                 {

@@ -376,9 +376,9 @@ namespace VideoGrabber
 
         /// <summary>
         /// Handles the playlist layout. The flashVars JSON lists "sources", each pointing to a
-        /// master playlist. One variant is picked by quality, and its segment URLs are collected
-        /// into oUrlList, keyed 0..n-1 in playlist order. StartDownloadMultipartVideo then
-        /// downloads the segments and joins them.
+        /// master playlist. One variant is picked by quality, and the segment URLs of the first
+        /// source that lists any are collected into oUrlList, keyed 0..n-1 in playlist order.
+        /// StartDownloadMultipartVideo then downloads the segments and joins them.
         /// </summary>
         private void StartDownloadMetacafe2(Match oMatch, string strSource)
         {   
@@ -533,6 +533,12 @@ namespace VideoGrabber
                                         // After the loop, nLastCounter holds the index of the last
                                         // segment, or -1 if there were none.
                                         nLastCounter--;
+                                        // The sources are the same video, so the first one that
+                                        // lists segments is the one downloaded.
+                                        if (oUrlList.Count > 0)
+                                        {
+                                            break;
+                                        }
                                     }
                                 }
                             }
@@ -992,8 +998,14 @@ namespace VideoGrabber
                 else
                 {
                     // With no parts, there is nothing to merge. The flag is set so that the
-                    // temporary folder is still removed.
+                    // temporary folder is still removed. A resume's earlier output goes back to
+                    // its place as it was.
                     bMergingCompleted = true;
+                    if (!string.IsNullOrEmpty(sPartFileNameString))
+                    {
+                        sPartFileNameString = string.Empty;
+                        sFileNametoMove = Path.Combine(sTempPath, Path.GetFileName(m_FileName));
+                    }
                 }
                 // Second pass for a resume: the old partial output and the new combined.mp4 are
                 // joined in that order. The flag is reset first, so the folder is kept unless this

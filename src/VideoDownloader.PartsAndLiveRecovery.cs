@@ -964,7 +964,13 @@ namespace VideoGrabber
                 }
                 else
                 {
+                    // Without new segments, a resume's earlier output goes back to its place.
                     bMergingCompleted = true;
+                    if (!string.IsNullOrEmpty(sPartFilenames))
+                    {
+                        sPartFilenames = string.Empty;
+                        sCompleteName = Path.Combine(sPath, Path.GetFileName(m_FileName));
+                    }
                 }
                 // On resume, the earlier output that was moved into the folder is appended once
                 // the new segments have merged.

@@ -37,7 +37,7 @@ namespace VideoGrabber
                     {
                         Hashtable jsonInfo = (Hashtable)deserializedJSONObject;
                         string allot = string.Empty;
-                        string prot = string.Empty;
+                        string clipFile = string.Empty;
                         if (jsonInfo.ContainsKey("allot") && jsonInfo["allot"] != null)
                         {
                             allot = Convert.ToString(jsonInfo["allot"]);
@@ -62,7 +62,13 @@ namespace VideoGrabber
                                         if (surl != null)
                                         {
                                             string v = Convert.ToString(surl);
-                                            string urljson = string.Format("https://{0}?prot=9&prod=flash&file={1}&new={2}&rb=1", allot, prot, v);
+                                            // The part's "file" is its entry in "clipsURL", which
+                                            // lists the parts in the same order as "su".
+                                            if (data.ContainsKey("clipsURL") && data["clipsURL"] != null)
+                                            {
+                                                clipFile = Uri.EscapeDataString(Convert.ToString(((ArrayList)data["clipsURL"])[i]));
+                                            }
+                                            string urljson = string.Format("https://{0}?prot=9&prod=flash&file={1}&new={2}&rb=1", allot, clipFile, v);
                                             // An entry that is already an absolute http(s) address
                                             // is used as is. Any other entry is resolved by asking
                                             // the allot host, whose JSON reply carries the real
@@ -251,15 +257,15 @@ namespace VideoGrabber
                         if (!string.IsNullOrEmpty(youtubeUrl))
                         {
                             // The video id is the text after "embed/" up to a query string or the
-                            // end of the address. A YouTube link without an embed id still ends
-                            // this method without any download or error report.
+                            // end of the address. A YouTube link without an embed id, such as a
+                            // share link, is not a player, and the page's own sources are read.
                             Match embedMatch = Regex.Match(youtubeUrl, "embed/(.*?)(\\?|$)", RegexOptions.IgnoreCase);
                             if (embedMatch != null && !string.IsNullOrEmpty(embedMatch.Value) && embedMatch.Groups.Count > 1)
                             {
                                 string youtubeId = embedMatch.Groups[1].Value;
                                 StartDownloadYoutube("https://www.youtube.com/watch?v=" + youtubeId);
+                                return;
                             }
-                            return;
                         }
                     }
                     pattern = "sources:[ ]{0,}(\\[.*?\\])";

@@ -106,6 +106,90 @@ namespace VideoGrabber.Tests
             Assert.Equal(oBody, File.ReadAllBytes(oVD.FileName));
         }
 
+        [Fact]
+        public void LiveleakPageWithAYouTubeLinkButNoPlayer_DownloadsItsOwnSource()
+        {
+            byte[] oBody = LocalServer.MakeBody(120000, 9);
+            oServer.Add("/media/ll.mp4", oBody, "video/mp4");
+            oServer.Add("/view", "<html><head><title>Leak Clip</title></head><body>\n"
+                + "<a href=\"https://www.youtube.com/user/someone\">channel</a>\n<script>\n"
+                + "player.setup({sources: [{file: \"http://www.liveleak.com/media/ll.mp4\", label: \"HD\"}]});\n</script></body></html>");
+
+            VideoDownloader oVD = ProxiedDownload("http://www.liveleak.com/view?i=1");
+            oVD.Complete += (s, e) => oComplete.Set();
+            oVD.DownloadError += (s, ex) => { oErrorSeen = ex; oComplete.Set(); };
+            oVD.DownloadVideo();
+
+            Assert.True(oComplete.WaitOne(TimeSpan.FromSeconds(30)), "the download neither started nor failed");
+            Assert.Null(oErrorSeen);
+            Assert.Equal(oBody, File.ReadAllBytes(oVD.FileName));
+        }
+
+        [Fact]
+        public void MetacafePlaylistWithTwoSources_PausedTwiceAndResumed_JoinsItsPartsOnce()
+        {
+            // Two 2-second segments in one playlist, listed by two sources of the same video.
+            string sSegments = Path.Combine(sDir, "segments");
+            Directory.CreateDirectory(sSegments);
+            System.Diagnostics.ProcessStartInfo oInfo = new System.Diagnostics.ProcessStartInfo(Program.sFFMPEGPath, "-nostdin -y -loglevel error"
+                + " -f lavfi -i testsrc=size=320x240:rate=25 -f lavfi -i sine -t 4 -c:v libx264 -g 25 -c:a aac -shortest"
+                + " -f segment -segment_time 2 -segment_format mpegts \"" + sSegments + "/seg%d.ts\"") { UseShellExecute = false };
+            using (System.Diagnostics.Process oFfmpeg = System.Diagnostics.Process.Start(oInfo))
+            {
+                oFfmpeg.WaitForExit();
+            }
+            foreach (string sSource in new[] { "a", "b" })
+            {
+                oServer.Add("/hls/" + sSource + "/master.m3u8", "#EXTM3U\n#EXT-X-STREAM-INF:BANDWIDTH=500000,RESOLUTION=320x240\nv.m3u8\n");
+                oServer.Add("/hls/" + sSource + "/v.m3u8", "#EXTM3U\n#EXTINF:2.0,\nseg0.ts\n#EXTINF:2.0,\nseg1.ts\n#EXT-X-ENDLIST\n");
+                oServer.Add("/hls/" + sSource + "/seg0.ts", File.ReadAllBytes(Path.Combine(sSegments, "seg0.ts")), "video/mp2t");
+                oServer.Add("/hls/" + sSource + "/seg1.ts", File.ReadAllBytes(Path.Combine(sSegments, "seg1.ts")), "video/mp2t");
+            }
+            oServer.Add("/watch/7/", "<html><head><title>Cafe Clip</title></head><body><script>\nflashVars = {\"sources\": ["
+                + "{\"src\": \"http://www.metacafe.com/hls/a/master.m3u8\"}, {\"src\": \"http://www.metacafe.com/hls/b/master.m3u8\"}]};\n</script></body></html>");
+
+            // As Program.Main sets it: the parts' requests all go to the one proxy.
+            System.Net.ServicePointManager.DefaultConnectionLimit = int.MaxValue;
+            VideoDownloader oVD = ProxiedDownload("http://www.metacafe.com/watch/7/");
+            int nRun = 1;
+            // The first run is paused once the second part has begun, the second one before a new part.
+            oVD.ProgressChanged += (s, e) =>
+            {
+                if ((nRun == 1 && e.Progress > 50) || nRun == 2)
+                {
+                    oVD.Pause = true;
+                }
+            };
+            oVD.Cancelled += (s, e) => oComplete.Set();
+            oVD.Complete += (s, e) => oComplete.Set();
+            oVD.DownloadError += (s, ex) => { oErrorSeen = ex; oComplete.Set(); };
+            byte[] oFirstRun = null;
+            for (; nRun <= 3; nRun++)
+            {
+                // As frmMain resumes a paused row.
+                oComplete.Reset();
+                oVD.Resume = nRun > 1;
+                oVD.DownloadState = VideoDownloader.enumDownloadState.Downloading;
+                oVD.DownloadVideo();
+
+                Assert.True(oComplete.WaitOne(TimeSpan.FromSeconds(60)), "run " + nRun + " did not end");
+                Assert.Null(oErrorSeen);
+                if (nRun == 1)
+                {
+                    oFirstRun = File.ReadAllBytes(oVD.FileName);
+                }
+                else if (nRun == 2)
+                {
+                    Assert.Equal(VideoDownloader.enumDownloadState.Paused, oVD.DownloadState);
+                    Assert.Equal(oFirstRun, File.ReadAllBytes(oVD.FileName));
+                }
+            }
+
+            Assert.Equal(VideoDownloader.enumDownloadState.Completed, oVD.DownloadState);
+            Assert.Equal(Path.Combine(sDir, "Cafe Clip.mp4"), oVD.FileName);
+            Assert.True(new FileInfo(oVD.FileName).Length > oFirstRun.Length);
+        }
+
         [Theory]
         [InlineData("{\"Post\": {\"title\": \"No media\"}}")]
         [InlineData("[\"not an object\"]")]

@@ -175,6 +175,69 @@ namespace VideoGrabber.Tests
             }
         }
 
+        [Fact]
+        public void StopDuringTheTitleFetch_StartsNoDownload()
+        {
+            using (LocalServer oServer = new LocalServer())
+            {
+                // A long page served slowly keeps the title fetch reading it when the stop comes.
+                oServer.Add("/slow/stream7", LocalServer.MakeBody(100000), "video/mp4");
+                string sPage = oServer.Add("/slow/page.html", "<html><head><title>Slow Page</title></head><body>\n"
+                    + "<video controls><source src=\"stream7\" type=\"video/mp4\"></video>\n" + new string(' ', 300000) + "</body></html>");
+                oServer.nDelayPerChunkMs = 100;
+                string sFolder = NewFolder();
+                VideoDownloadHelper oHelper = new VideoDownloadHelper();
+                oHelper.DownloadLocation = sFolder + Path.DirectorySeparatorChar;
+                bool bCompleted = false;
+                ManualResetEvent oEnded = new ManualResetEvent(false);
+                oHelper.VideoDownloadCompleted += s => { bCompleted = true; oEnded.Set(); };
+                oHelper.DownloadStatus += (s, nProgress, bProcessRunning) => { if (!bProcessRunning) oEnded.Set(); };
+                oHelper.UnableToDownload += s => oEnded.Set();
+
+                oHelper.DownloadVideo(sPage, Program.sHelperPath);
+                Thread.Sleep(1500);
+                oHelper.VideoStopped = true;
+                oHelper.TerminateProcess();
+
+                Assert.True(oEnded.WaitOne(60000), "the helper run did not end");
+                Assert.False(bCompleted);
+                Assert.Empty(Directory.GetFiles(sFolder));
+            }
+        }
+
+        [Fact]
+        public void LoginTriedWhileTheRunWaits_IsNotTakenForTheTitle()
+        {
+            using (LocalServer oServer = new LocalServer())
+            {
+                byte[] oBody = LocalServer.MakeBody(100000);
+                string sUrl = oServer.Url("/late.mp4");
+                VideoDownloader oVD = NewDownloader(sUrl, NewFolder());
+                Exception oError = null;
+                ManualResetEvent oDone = new ManualResetEvent(false);
+                // As frmCredentials does: TryLogin on the waiting helper, then its login is used.
+                // The video is there from now on.
+                oVD.AuthenticationRequired += (s, oWebsite) =>
+                {
+                    oServer.Add("/late.mp4", oBody, "video/mp4");
+                    VideoDownloadHelper oHelper = oVD.oVideoDownloadHelper;
+                    oHelper.UserId = "user";
+                    oHelper.UserPass = "secret";
+                    oHelper.TryLogin(sUrl, Program.sHelperPath);
+                    oHelper.UseAuthentication = true;
+                };
+                oVD.Complete += (s, e) => oDone.Set();
+                oVD.DownloadError += (s, ex) => { oError = ex; oDone.Set(); };
+
+                StartDownloadYoutube(oVD, sUrl);
+
+                Assert.True(oDone.WaitOne(90000), "helper run did not end");
+                Assert.Null(oError);
+                Assert.StartsWith("late", Path.GetFileName(oVD.FileName));
+                Assert.Equal(oBody, File.ReadAllBytes(oVD.FileName));
+            }
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
