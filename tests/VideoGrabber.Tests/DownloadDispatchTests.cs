@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Microsoft.Win32;
 using MiniJSON;
@@ -125,25 +126,40 @@ namespace VideoGrabber.Tests
             Assert.Equal(oBody, File.ReadAllBytes(oVD.FileName));
         }
 
+        /// <summary>
+        /// Serves two 2-second MPEG-TS segments, seg0.ts and seg1.ts, under sPath and gives their
+        /// addresses.
+        /// </summary>
+        private string[] AddSegments(string sPath)
+        {
+            string sSegments = Path.Combine(sDir, "segments");
+            if (!Directory.Exists(sSegments))
+            {
+                Directory.CreateDirectory(sSegments);
+                System.Diagnostics.ProcessStartInfo oInfo = new System.Diagnostics.ProcessStartInfo(Program.sFFMPEGPath, "-nostdin -y -loglevel error"
+                    + " -f lavfi -i testsrc=size=320x240:rate=25 -f lavfi -i sine -t 4 -c:v libx264 -g 25 -c:a aac -shortest"
+                    + " -f segment -segment_time 2 -segment_format mpegts \"" + sSegments + "/seg%d.ts\"") { UseShellExecute = false };
+                using (System.Diagnostics.Process oFfmpeg = System.Diagnostics.Process.Start(oInfo))
+                {
+                    oFfmpeg.WaitForExit();
+                }
+            }
+            return new[]
+            {
+                oServer.Add(sPath + "seg0.ts", File.ReadAllBytes(Path.Combine(sSegments, "seg0.ts")), "video/mp2t"),
+                oServer.Add(sPath + "seg1.ts", File.ReadAllBytes(Path.Combine(sSegments, "seg1.ts")), "video/mp2t")
+            };
+        }
+
         [Fact]
         public void MetacafePlaylistWithTwoSources_PausedTwiceAndResumed_JoinsItsPartsOnce()
         {
-            // Two 2-second segments in one playlist, listed by two sources of the same video.
-            string sSegments = Path.Combine(sDir, "segments");
-            Directory.CreateDirectory(sSegments);
-            System.Diagnostics.ProcessStartInfo oInfo = new System.Diagnostics.ProcessStartInfo(Program.sFFMPEGPath, "-nostdin -y -loglevel error"
-                + " -f lavfi -i testsrc=size=320x240:rate=25 -f lavfi -i sine -t 4 -c:v libx264 -g 25 -c:a aac -shortest"
-                + " -f segment -segment_time 2 -segment_format mpegts \"" + sSegments + "/seg%d.ts\"") { UseShellExecute = false };
-            using (System.Diagnostics.Process oFfmpeg = System.Diagnostics.Process.Start(oInfo))
-            {
-                oFfmpeg.WaitForExit();
-            }
+            // Two segments in one playlist, listed by two sources of the same video.
             foreach (string sSource in new[] { "a", "b" })
             {
                 oServer.Add("/hls/" + sSource + "/master.m3u8", "#EXTM3U\n#EXT-X-STREAM-INF:BANDWIDTH=500000,RESOLUTION=320x240\nv.m3u8\n");
                 oServer.Add("/hls/" + sSource + "/v.m3u8", "#EXTM3U\n#EXTINF:2.0,\nseg0.ts\n#EXTINF:2.0,\nseg1.ts\n#EXT-X-ENDLIST\n");
-                oServer.Add("/hls/" + sSource + "/seg0.ts", File.ReadAllBytes(Path.Combine(sSegments, "seg0.ts")), "video/mp2t");
-                oServer.Add("/hls/" + sSource + "/seg1.ts", File.ReadAllBytes(Path.Combine(sSegments, "seg1.ts")), "video/mp2t");
+                AddSegments("/hls/" + sSource + "/");
             }
             oServer.Add("/watch/7/", "<html><head><title>Cafe Clip</title></head><body><script>\nflashVars = {\"sources\": ["
                 + "{\"src\": \"http://www.metacafe.com/hls/a/master.m3u8\"}, {\"src\": \"http://www.metacafe.com/hls/b/master.m3u8\"}]};\n</script></body></html>");
@@ -188,6 +204,28 @@ namespace VideoGrabber.Tests
             Assert.Equal(VideoDownloader.enumDownloadState.Completed, oVD.DownloadState);
             Assert.Equal(Path.Combine(sDir, "Cafe Clip.mp4"), oVD.FileName);
             Assert.True(new FileInfo(oVD.FileName).Length > oFirstRun.Length);
+        }
+
+        [Fact]
+        public void TwitchLiveRefreshThatCannotBeRead_StillJoinsThePartsRecordedSoFar()
+        {
+            string[] sParts = AddSegments("/live/");
+            // The refresh numbers one entry twice: the unnumbered one follows segment5 as 6.
+            string sPlaylist = oServer.Add("/live/index.m3u8", "#EXTM3U\n#EXTINF:2.0,\nsegment5.ts\n#EXTINF:2.0,\nextra.ts\n#EXTINF:2.0,\nsegment6.ts\n");
+            VideoDownloader oVD = ProxiedDownload("http://www.twitch.tv/somechannel");
+            oVD.UseProxy = false;
+            oVD.FileName = Path.Combine(sDir, "Live Clip.mp4");
+            oVD.DownloadError += (s, ex) => { oErrorSeen = ex; oComplete.Set(); };
+
+            // As StartDownloadTwitchTv hands a live playlist on.
+            typeof(VideoDownloader).GetField("bUseBaseUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(oVD, true);
+            typeof(VideoDownloader).GetField("bUseSequencePattern", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(oVD, true);
+            typeof(VideoDownloader).GetMethod("StartDownloadMultipartVideoLiveTwitch", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(oVD, new object[] { sPlaylist, new Dictionary<int, string> { { 0, sParts[0] }, { 1, sParts[1] } }, 1 });
+
+            Assert.True(oComplete.WaitOne(TimeSpan.FromSeconds(60)), "the recording did not end");
+            Assert.Equal(VideoDownloader.enumDownloadState.ErrorOccured, oVD.DownloadState);
+            Assert.True(File.Exists(oVD.FileName), "the recorded parts were not joined");
         }
 
         [Theory]
